@@ -26,6 +26,7 @@ namespace LinkPop
             : base(game)
         {
             lives = 2;
+            stagesInALevel = 4;
 
             ContentManager theLoader = new ContentManager(game.Services);
 
@@ -56,6 +57,9 @@ namespace LinkPop
                 if (sound.getCue(6) == null || !sound.getCue(6).IsPlaying)
                     sound.newCue(6, "gameover");
 
+                // The restart wait counts from the frame the game ended.
+                if (!isGameOver)
+                    gameOverTime = System.DateTime.Now;
                 isGameOver = true;
             }
 
@@ -92,6 +96,12 @@ namespace LinkPop
             {
                 stage = 1;
                 level++;
+            }
+
+            // Level 7 or more means the ending, so no media is loaded for it.
+            if (level >= 7)
+            {
+                return;
             }
 
             if (level > general.unlockedBombLevels)

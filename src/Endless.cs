@@ -63,6 +63,7 @@ namespace LinkPop
         public override void pushedBlocksOffStage(List<RandomCollection> randoms, PuzzleBlock[,] theGrid, int xxPos, int yyPos)
         {
             isGameOver = true;
+            gameOverTime = System.DateTime.Now;
             sound.muteCue(5);
 
             // The game-over cue starts only if cue 6 is absent or stopped, so repeated calls don't

@@ -34,7 +34,7 @@ namespace LinkPop
             minRotationSpeed = -MathHelper.PiOver4;
             maxRotationSpeed = MathHelper.PiOver4;
 
-            spriteBlendMode = SpriteBlendMode.Additive;
+            spriteBlendMode = BlendState.Additive;
              
             DrawOrder = 200;
         }

@@ -29,18 +29,16 @@ namespace LinkPop
             content = new ContentManager(game.Services);
         }
 
-        protected override void LoadGraphicsContent(bool loadAllContent)
+        protected override void LoadContent()
         {
-            if (loadAllContent)
             {
                 spriteBatch = new SpriteBatch(GraphicsDevice);
-                spriteFont = content.Load<SpriteFont>("content/punkSmall");
+                spriteFont = content.Load<SpriteFont>("Content/punkSmall");
             }
         }
 
-        protected override void UnloadGraphicsContent(bool unloadAllContent)
+        protected override void UnloadContent()
         {
-            if (unloadAllContent)
             {
                 content.Unload();
             }

@@ -875,6 +875,12 @@ namespace LinkPop
                     mainMenu.setPrevButton(Buttons.A);
                     mainMenu.setSelectedItem(0);
                 }
+                else if (newMode == Mode.Ending)//on to the ending
+                {
+                    thisNewScore = new Score(endless.score, endless.time, "");
+                    saveMode = Mode.Endless;
+                    currentMode = newMode;
+                }
                 if (newMode == Mode.Purchase)
                 {
                     purchase.startMode = Mode.Endless;
@@ -908,6 +914,12 @@ namespace LinkPop
                     mainMenu.setPrevButton(Buttons.A);
                     mainMenu.setSelectedItem(0);
                 }
+                else if (newMode == Mode.Ending)//on to the ending
+                {
+                    thisNewScore = new Score(lineAttack.score, lineAttack.time, "");
+                    saveMode = Mode.Line_Attack;
+                    currentMode = newMode;
+                }
             }
             if (currentMode == Mode.Bomb_Attack)//if bomb attack
             {
@@ -934,6 +946,12 @@ namespace LinkPop
                     mainMenu.setPrevButton(Buttons.A);
                     mainMenu.setSelectedItem(0);
                 }
+                else if (newMode == Mode.Ending)//on to the ending
+                {
+                    thisNewScore = new Score(bombAttack.score, bombAttack.time, "");
+                    saveMode = Mode.Bomb_Attack;
+                    currentMode = newMode;
+                }
             }
             if (currentMode == Mode.Dice_Attack)//if dice attack
             {
@@ -959,6 +977,12 @@ namespace LinkPop
                     mainMenu.resetCooloff();
                     mainMenu.setPrevButton(Buttons.A);
                     mainMenu.setSelectedItem(0);
+                }
+                else if (newMode == Mode.Ending)//on to the ending
+                {
+                    thisNewScore = new Score(numberAttack.score, numberAttack.time, "");
+                    saveMode = Mode.Dice_Attack;
+                    currentMode = newMode;
                 }
             }
             if (currentMode == Mode.Two_Player)//if two player
@@ -1060,7 +1084,7 @@ namespace LinkPop
             GraphicsDevice.Clear(Color.White);
             // Everything is drawn through SpriteScale, so all screens lay out at 1280 wide and are
             // scaled uniformly to the back buffer.
-            sBatch.Begin(SpriteBlendMode.AlphaBlend , SpriteSortMode.Immediate, SaveStateMode.None, SpriteScale);
+            sBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied, null, null, null, null, SpriteScale);
            
 
             #region Draw each mode

@@ -327,11 +327,11 @@ namespace LinkPop
                 drawList = endlessscores;
             if (currentMode == Game1.Mode.Dice_Attack)
                 drawList = dicescores;
-            // Shows a window that starts at posInTable. It shows 8 rows when the table has 10 or
+            // Shows a window that starts at posInTable. It shows 10 rows when the table has 10 or
             // more entries, otherwise every entry. Example: 12 entries with posInTable 2 shows
-            // entries 2 through 9.
+            // entries 2 through 11.
             String scoreDraw = "";
-            int drawCount = 8;
+            int drawCount = 10;
             if (drawList.Count < 10)
                 drawCount = drawList.Count;
             for (int i = posInTable; i < drawCount+posInTable; i++)
@@ -389,7 +389,7 @@ namespace LinkPop
             if (mButtonElapsed > .1)
             {
                 mButtonElapsed = 0;
-                if (keyState.IsKeyDown(Keys.Down) || gamePad.IsButtonDown(Buttons.DPadDown) || gamePad.ThumbSticks.Left.Y >= yDeadZone)
+                if (keyState.IsKeyDown(Keys.Down) || gamePad.IsButtonDown(Buttons.DPadDown) || gamePad.ThumbSticks.Left.Y <= -yDeadZone)
                 {
                     if (lastKeyPressed != Keys.Down && lastButtonPressed != Buttons.DPadDown && lastButtonPressed != Buttons.LeftThumbstickRight)
                     {
@@ -398,11 +398,11 @@ namespace LinkPop
                         lastKeyPressed = Keys.Down;
                         if (gamePad.IsButtonDown(Buttons.DPadDown))
                             lastButtonPressed = Buttons.DPadDown;
-                        if (gamePad.ThumbSticks.Left.Y >= yDeadZone)
+                        if (gamePad.ThumbSticks.Left.Y <= -yDeadZone)
                             lastButtonPressed = Buttons.LeftThumbstickRight;
                     }
                 }
-                if (keyState.IsKeyDown(Keys.Up) || gamePad.IsButtonDown(Buttons.DPadUp) || gamePad.ThumbSticks.Left.Y <= -yDeadZone)
+                if (keyState.IsKeyDown(Keys.Up) || gamePad.IsButtonDown(Buttons.DPadUp) || gamePad.ThumbSticks.Left.Y >= yDeadZone)
                 {
                     if (lastKeyPressed != Keys.Up && lastButtonPressed != Buttons.DPadUp && lastButtonPressed != Buttons.LeftThumbstickRight)
                     {
@@ -425,9 +425,9 @@ namespace LinkPop
                         if (posInTable < drawListCount - 10)
                             posInTable++;
                         lastKeyPressed = Keys.Up;
-                        if (gamePad.IsButtonUp(Buttons.DPadUp))
+                        if (gamePad.IsButtonDown(Buttons.DPadUp))
                             lastButtonPressed = Buttons.DPadUp;
-                        if (gamePad.ThumbSticks.Left.Y <= yDeadZone)
+                        if (gamePad.ThumbSticks.Left.Y >= yDeadZone)
                             lastButtonPressed = Buttons.LeftThumbstickRight;
                     }
 

@@ -75,10 +75,10 @@ namespace LinkPop
             menuItems.Add("Back to Main Menu");
             menuGraphics = new List<Texture2D>();
             menuGraphics.Add(Content.Load<Texture2D>("stageButton"));
-            menuGraphics.Add(Content.Load<Texture2D>("endlessButton"));
             menuGraphics.Add(Content.Load<Texture2D>("lineButton"));
-            menuGraphics.Add(Content.Load<Texture2D>("diceButton"));
             menuGraphics.Add(Content.Load<Texture2D>("bombButton"));
+            menuGraphics.Add(Content.Load<Texture2D>("diceButton"));
+            menuGraphics.Add(Content.Load<Texture2D>("endlessButton"));
 
             tutorialButton = Content.Load<Texture2D>("tutorialButton");
 

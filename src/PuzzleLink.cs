@@ -51,7 +51,7 @@ namespace LinkPop
         public float blockAddAt = 6;
 
         //levelstart
-        bool isLevelStart = true;
+        protected bool isLevelStart = true;
         float levelStartTimer = 0;
         public bool isLevelStartQuote = false;
 
@@ -146,7 +146,7 @@ namespace LinkPop
 
         //levels/stages
         public int level = 1, stage = 1;
-        int stagesInALevel = 3;
+        protected int stagesInALevel = 3;
 
         /// <summary>
         /// Indexed by level. Entries 1 to 6 are used, since level 7 ends the game.
@@ -413,17 +413,16 @@ for whom it can feel trust and reverence.""
                     );
             }
 
-            // Odd names aside, the split is 3-line units from punishment / 3, then 2-line and
-            // 1-line units from % 2 and % 3. For example, a value of 8 becomes 7, giving two 3s,
-            // one 2 and one 1.
+            // The split is 3-line units from punishment / 3, then the remainder as one 2-line or
+            // one 1-line unit. For example, a value of 8 becomes 7, giving two 3s and one 1.
             punishment = punishment - 1;
 
             //STAGEATTACK
             if (punishment > 0)
             {
                 int threeLineUses = punishment / 3;
-                int twoLineUses = punishment % 2;
-                int oneLineUses = punishment % 3;
+                int twoLineUses = punishment % 3 / 2;
+                int oneLineUses = punishment % 3 % 2;
 
                 for (int i = 0; i < threeLineUses; i++)
                 {
@@ -610,37 +609,36 @@ for whom it can feel trust and reverence.""
                 {
                     avatarIdle = true;
                     int i = generator.Next();
-                    // Picks one of seven stand animations. i % 7 is never 7, so Stand7 is never
-                    // chosen.
-                    if (i % 7 == 0)
+                    // Picks one of the eight stand animations.
+                    if (i % 8 == 0)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand0));
                     }
-                    if (i % 7 == 1)
+                    if (i % 8 == 1)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand1));
                     }
-                    if (i % 7 == 2)
+                    if (i % 8 == 2)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand2));
                     }
-                    if (i % 7 == 3)
+                    if (i % 8 == 3)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand3));
                     }
-                    if (i % 7 == 4)
+                    if (i % 8 == 4)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand4));
                     }
-                    if (i % 7 == 5)
+                    if (i % 8 == 5)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand5));
                     }
-                    if (i % 7 == 6)
+                    if (i % 8 == 6)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand6));
                     }
-                    if (i % 7 == 7)
+                    if (i % 8 == 7)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand7));
                     }
@@ -1993,8 +1991,7 @@ for whom it can feel trust and reverence.""
                     // out.
                     if (!waitingToDrop)
                     {
-                        // i - 1 > 0 skips column 1, so column 1 never records colourAtLeft.
-                        if ((i - 1 > 0) && thisGrid[i, j] != null)
+                        if ((i - 1 >= 0) && thisGrid[i, j] != null)
                         {
                             if (thisGrid[i - 1, j] == null)
                             {
@@ -2314,7 +2311,7 @@ for whom it can feel trust and reverence.""
         /// colour is the block at addedAt, so the fill follows a single block's colour. Recursion
         /// stops at Ivory, so a dice block only ever adds its direct neighbours.
         /// </summary>
-        private List<PuzzleBlock> findConnectedBlocksFrom(Rectangle addedAt, List<PuzzleBlock> connected, bool ignoreColour, PuzzleBlock[,] thisGrid, Color? thisConnectorColour)
+        protected List<PuzzleBlock> findConnectedBlocksFrom(Rectangle addedAt, List<PuzzleBlock> connected, bool ignoreColour, PuzzleBlock[,] thisGrid, Color? thisConnectorColour)
         {
             if (addedAt.Y - 1 >= 0 && ((ignoreColour && thisGrid[addedAt.X, addedAt.Y] != null)))
             {

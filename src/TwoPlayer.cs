@@ -33,6 +33,12 @@ namespace LinkPop
             base.updateKeyboard(elapsed, Game1.Mode.Two_Player);
         }
 
+        // A two player game never unlocks single-player levels.
+        internal override void NextLevel(bool saveProgress)
+        {
+            base.NextLevel(false);
+        }
+
         public override Game1.Mode Update(GameTime gameTime)
         {
             isLevelStartQuote = false;
@@ -41,12 +47,11 @@ namespace LinkPop
             int num = getPunishment - 1;
             if (num > 0)
             {
-                // Splits the count into queued penalties: num / 3 entries of size 3, num % 2 of
-                // size 2 and num % 3 of size 1. For num = 7 that queues two 3s, one 2 and one 1.
-                // The divisors differ, so the sizes do not add back up to num.
+                // Splits the count into queued penalties: num / 3 entries of size 3, then the
+                // remainder as one of size 2 or 1. For num = 7 that queues two 3s and one 1.
                 int num2 = num / 3;
-                int num3 = num % 2;
-                int num4 = num % 3;
+                int num3 = num % 3 / 2;
+                int num4 = num % 3 % 2;
                 for (int i = 0; i < num2; i++)
                 {
                     punishments2.Add(3);
@@ -498,7 +503,7 @@ namespace LinkPop
                 }
                 if ((state.IsKeyDown(Keys.A) || state2.IsButtonDown(Buttons.A)) && lastKeyPressed != Keys.A && lastButtonPressed != Buttons.A)
                 {
-                    if (!isLevelComplete && !isGameOver)
+                    if (!isLevelComplete && !isGameOver && !isLevelStart)
                     {
                         if (!waitingToDrop)
                         {
@@ -514,7 +519,7 @@ namespace LinkPop
                 }
                 if ((state.IsKeyDown(Keys.S) || state2.IsButtonDown(Buttons.B)) && lastKeyPressed != Keys.S && lastButtonPressed != Buttons.B)
                 {
-                    if (!isLevelComplete && !waitingToDrop)
+                    if (!isLevelComplete && !waitingToDrop && !isLevelStart)
                     {
                         currentConnectorColour2 = removeAllConnectors(grid2, currentConnectorColour2);
                     }
@@ -525,7 +530,7 @@ namespace LinkPop
                 {
                     // X or D lets the player push up a line by hand. This can end the game through
                     // addnewLine2.
-                    if (!isLevelComplete && !waitingToDrop)
+                    if (!isLevelComplete && !waitingToDrop && !isLevelStart)
                     {
                         addnewLine2();
                     }
@@ -621,7 +626,7 @@ namespace LinkPop
 
         private Texture2D triangle;
 
-        private Color? currentConnectorColour2;
+        protected Color? currentConnectorColour2;
 
         private GamePadRumble rumble;
 
@@ -629,7 +634,7 @@ namespace LinkPop
 
         public PuzzleBlock[,] grid2;
 
-        private int playerPosition2;
+        protected int playerPosition2;
 
         public bool waitingToDrop;
 
