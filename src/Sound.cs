@@ -70,7 +70,7 @@ namespace LinkPop
         }
 
         // sounds already loaded, by cue name (null where audio can't play)
-        static Dictionary<string, SoundEffect> effects = new Dictionary<string, SoundEffect>();
+        Dictionary<string, SoundEffect> effects = new Dictionary<string, SoundEffect>();
 
         Cue[] cues;
         bool[] muted;
@@ -81,7 +81,7 @@ namespace LinkPop
             muted = new bool[slots];
         }
 
-        static SoundEffect load(string name)
+        SoundEffect load(string name)
         {
             SoundEffect effect;
             if (!effects.TryGetValue(name, out effect))

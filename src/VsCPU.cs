@@ -120,12 +120,12 @@ namespace LinkPop
         }
 
         /// <summary>
-        /// Finds the link on board 2 that takes the fewest moves, by fireConnector's rules: a
-        /// connector lands on top of its column and takes the colour of that block, stacks on
-        /// another connector only beside a block, and links when the connectors touch two
-        /// separate groups of that colour. It tries connectors stacked in one column against the
-        /// blocks beside it (one shot when the first touches the other group), and a row of
-        /// connectors across columns of equal height. Returns the columns to fire at, in order.
+        /// Finds the link on board 2 that takes the fewest moves. From each column it walks the
+        /// connectors along the surface to the left or right, as fireConnector places them: on
+        /// top of the column, stacked on a connector only beside a block, and up to the height of
+        /// the next column so the chain stays joined. The first shot's block sets the colour, and
+        /// the walk stops at the first shot that would link. Returns the columns to fire at, in
+        /// order.
         /// </summary>
         List<int> findLink()
         {
@@ -141,79 +141,138 @@ namespace LinkPop
             List<int> best = new List<int>();
             int bestCost = int.MaxValue;
 
-            for (int c = 0; c < 9; c++)
+            for (int start = 0; start < 9; start++)
             {
-                int h = height[c];
-                if (h == 0 || h >= 10)
+                if (height[start] == 0 || height[start] >= 10)
                 {
                     continue;
                 }
-                Color colour = grid2[c, h - 1].colour;
-                List<PuzzleBlock> group = findConnectedBlocksFrom(new Rectangle(c, h - 1, 0, 0), new List<PuzzleBlock>(), true, grid2, null);
+                Color colour = grid2[start, height[start] - 1].colour;
 
-                // Connectors stacked in column c, from row h up to row r.
-                for (int r = h; r < 10; r++)
+                for (int step = -1; step <= 1; step += 2)
                 {
-                    bool besideBlock = false;
+                    List<int> shots = new List<int>();
+                    List<Point> placed = new List<Point>();
                     bool linked = false;
-                    for (int s = c - 1; s <= c + 1; s += 2)
+                    int previous = -1;
+
+                    for (int c = start; c >= 0 && c < 9 && !linked; c += step)
                     {
-                        if (s >= 0 && s < 9 && height[s] > r)
+                        int top = height[c];
+                        if (previous >= 0)
                         {
-                            besideBlock = true;
-                            if (grid2[s, r].colour == colour && !group.Contains(grid2[s, r]))
-                            {
-                                linked = true;
-                            }
+                            top = Math.Max(top, height[previous]);
                         }
+                        if (c + step >= 0 && c + step < 9)
+                        {
+                            top = Math.Max(top, height[c + step]);
+                        }
+                        if (top > 9)
+                        {
+                            break;
+                        }
+
+                        for (int r = height[c]; r <= top && !linked; r++)
+                        {
+                            shots.Add(c);
+                            placed.Add(new Point(c, r));
+                            linked = makesLink(placed, colour);
+                        }
+                        previous = c;
                     }
+
                     if (linked)
                     {
-                        int cost = Math.Abs(playerPosition2 - c) + (r - h + 1);
+                        int cost = Math.Abs(playerPosition2 - start) + Math.Abs(shots[shots.Count - 1] - start) + shots.Count;
                         if (cost < bestCost)
                         {
                             bestCost = cost;
-                            best = new List<int>();
-                            for (int n = h; n <= r; n++)
-                            {
-                                best.Add(c);
-                            }
+                            best = shots;
                         }
-                        break;
-                    }
-                    if (!besideBlock)
-                    {
-                        break;
-                    }
-                }
-
-                // A row of connectors along row h, from column c to column e.
-                for (int e = c + 1; e < 9 && height[e] == h; e++)
-                {
-                    if (grid2[e, h - 1].colour == colour && !group.Contains(grid2[e, h - 1]))
-                    {
-                        int toStart = Math.Min(Math.Abs(playerPosition2 - c), Math.Abs(playerPosition2 - e));
-                        int cost = toStart + (e - c) + (e - c + 1);
-                        if (cost < bestCost)
-                        {
-                            bestCost = cost;
-                            best = new List<int>();
-                            for (int n = c; n <= e; n++)
-                            {
-                                best.Add(n);
-                            }
-                            // start from the nearer end
-                            if (Math.Abs(playerPosition2 - e) < Math.Abs(playerPosition2 - c))
-                            {
-                                best.Reverse();
-                            }
-                        }
-                        break;
                     }
                 }
             }
 
             return best;
+        }
+
+        /// <summary>
+        /// fireConnector's test for the last of the placed connectors (board 2 holds none yet):
+        /// a lone connector counts each side as its own group, joined connectors each flood for
+        /// blocks of the colour, and it links when there are two or more groups and not every one
+        /// is shared with an equal-sized group.
+        /// </summary>
+        bool makesLink(List<Point> placed, Color colour)
+        {
+            Point added = placed[placed.Count - 1];
+
+            // the connectors joined to the new one
+            List<Point> siblings = new List<Point>();
+            siblings.Add(added);
+            for (int n = 0; n < siblings.Count; n++)
+            {
+                foreach (Point q in placed)
+                {
+                    if (!siblings.Contains(q) && Math.Abs(q.X - siblings[n].X) + Math.Abs(q.Y - siblings[n].Y) == 1)
+                    {
+                        siblings.Add(q);
+                    }
+                }
+            }
+
+            List<List<PuzzleBlock>> groups = new List<List<PuzzleBlock>>();
+            if (siblings.Count == 1)
+            {
+                // below, left and right; above a new connector there is nothing
+                Point[] sides = { new Point(added.X, added.Y - 1), new Point(added.X - 1, added.Y), new Point(added.X + 1, added.Y) };
+                foreach (Point side in sides)
+                {
+                    List<PuzzleBlock> group = new List<PuzzleBlock>();
+                    if (side.X >= 0 && side.X < 9 && side.Y >= 0 && grid2[side.X, side.Y] != null && grid2[side.X, side.Y].colour == colour)
+                    {
+                        group.Add(grid2[side.X, side.Y]);
+                        findConnectedBlocksFrom(new Rectangle(side.X, side.Y, 0, 0), group, false, grid2, colour);
+                    }
+                    groups.Add(group);
+                }
+            }
+            else
+            {
+                foreach (Point sibling in siblings)
+                {
+                    groups.Add(findConnectedBlocksFrom(new Rectangle(sibling.X, sibling.Y, 0, 0), new List<PuzzleBlock>(), false, grid2, colour));
+                }
+            }
+
+            int found = 0;
+            int shared = 0;
+            for (int i = 0; i < groups.Count; i++)
+            {
+                if (groups[i].Count > 0)
+                {
+                    found++;
+                }
+                bool isShared = false;
+                for (int k = 0; k < groups.Count && !isShared; k++)
+                {
+                    if (k != i && groups[k].Count == groups[i].Count)
+                    {
+                        foreach (PuzzleBlock block in groups[i])
+                        {
+                            if (groups[k].Contains(block))
+                            {
+                                isShared = true;
+                                break;
+                            }
+                        }
+                    }
+                }
+                if (isShared)
+                {
+                    shared++;
+                }
+            }
+            return found > 1 && shared < found;
         }
     }
 }

@@ -3,7 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
+using System.Diagnostics;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -15,42 +16,85 @@ namespace LinkPop.Tests
 {
     /// <summary>
     /// Runs Game1 through MonoGame's own loop, as Program.Main does, and steps a test script once a
-    /// frame after the game's own Update. A script yields null to wait a frame, or another
+    /// drawn frame (the pads are read once a drawn frame, however many updates it takes). A script yields null to wait a frame, or another
     /// enumerable (Press, Until, ToMenu) to run it in place.
     /// </summary>
     public class GameRun
     {
         public Game1 Game;
         public int Frame;
+        Game1.Mode last;
         public string Storage;
 
-        [DllImport("libc")]
-        static extern int setenv(string name, string value, int overwrite);
+        // Set in a child process, which runs only the Play call with this number.
+        static int childPlay = -1;
+        static int playsSeen;
+        static MethodBase playingTest;
 
-        static GameRun()
-        {
-            // Mesa's GLX crashes when a second SDL window opens in the same process; EGL does not.
-            setenv("SDL_VIDEO_X11_FORCE_EGL", "1", 1);
-        }
+        class ChildDone : Exception { }
 
-        public static void Play(Func<GameRun, IEnumerable> script, string storage = null, int maxFrames = 60 * 90)
+        /// <summary>
+        /// Plays the script in a new Game1 on the given storage folder (a new one if null). Where
+        /// the script expects the game to close itself, the game must end before the script does.
+        /// Each run is a process of its own, as each start of the program is: MonoGame's sound and
+        /// GL contexts do not come back for a second game in one process.
+        /// </summary>
+        public static void Play(Func<GameRun, IEnumerable> script, string storage = null, bool gameEndsItself = false, int maxFrames = 60 * 120)
         {
-            typeof(general).TypeInitializer.Invoke(null, null);
-            Guide.SimulateTrialMode = true;
+            if (childPlay < 0)
+            {
+                MethodBase test = new StackTrace().GetFrames().Select(f => f.GetMethod()).First(m => m.GetCustomAttribute<FactAttribute>() != null);
+                if (test != playingTest)
+                    playsSeen = 0;
+                playingTest = test;
+                ProcessStartInfo start = new ProcessStartInfo("dotnet");
+                foreach (string arg in new[] { "exec", typeof(GameRun).Assembly.Location, test.DeclaringType.FullName, test.Name, playsSeen++.ToString() })
+                    start.ArgumentList.Add(arg);
+                start.Environment["LINKPOP_STORAGE"] = storage ?? Directory.CreateTempSubdirectory("linkpop").FullName;
+                start.RedirectStandardError = true;
+                using (Process child = Process.Start(start))
+                {
+                    string errors = child.StandardError.ReadToEnd();
+                    child.WaitForExit();
+                    Assert.True(child.ExitCode == 0, "exit code " + child.ExitCode + ": " + errors);
+                }
+                return;
+            }
+            if (playsSeen++ != childPlay)
+                return;
             GameRun run = new GameRun();
-            run.Storage = storage ?? Directory.CreateTempSubdirectory("linkpop").FullName;
-            Environment.SetEnvironmentVariable("LINKPOP_STORAGE", run.Storage);
             using (run.Game = new Game1())
             {
                 Stack<IEnumerator> steps = new Stack<IEnumerator>();
                 steps.Push(script(run).GetEnumerator());
                 run.Game.Components.Add(new Stepper(run, steps, maxFrames));
                 run.Game.Run();
-                Assert.True(steps.Count == 0, "the game ended before the script did");
+                Assert.True(gameEndsItself == (steps.Count > 0), gameEndsItself ? "the game did not close itself" : "the game ended before the script did");
             }
+            throw new ChildDone();
         }
 
-        class Stepper : GameComponent
+        /// <summary>A child process: runs one test method up to and through its Play call numbered args[2].</summary>
+        public static int Main(string[] args)
+        {
+            childPlay = int.Parse(args[2]);
+            Type type = typeof(GameRun).Assembly.GetType(args[0]);
+            try
+            {
+                type.GetMethod(args[1]).Invoke(Activator.CreateInstance(type), null);
+            }
+            catch (TargetInvocationException e) when (e.InnerException is ChildDone)
+            {
+            }
+            catch (TargetInvocationException e)
+            {
+                Console.Error.WriteLine(e.InnerException);
+                return 1;
+            }
+            return 0;
+        }
+
+        class Stepper : DrawableGameComponent
         {
             GameRun run;
             Stack<IEnumerator> steps;
@@ -61,12 +105,13 @@ namespace LinkPop.Tests
                 this.run = run;
                 this.steps = steps;
                 this.maxFrames = maxFrames;
-                UpdateOrder = int.MaxValue;
+                DrawOrder = int.MaxValue;
             }
 
-            public override void Update(GameTime gameTime)
+            public override void Draw(GameTime gameTime)
             {
                 run.Frame++;
+                if (Environment.GetEnvironmentVariable("TRACE") != null && run.last != run.Mode) { Console.Error.WriteLine(run.Frame + " " + run.Mode); run.last = run.Mode; }
                 if (run.Frame > maxFrames)
                     throw new TimeoutException("the script did not finish in " + maxFrames + " frames");
                 while (steps.Count > 0)
@@ -150,6 +195,7 @@ namespace LinkPop.Tests
         public IEnumerable ToMenu()
         {
             yield return Until(() => Mode == Game1.Mode.Start, "the start screen", 20);
+            yield return Wait(70);
             yield return Press(Buttons.A);
             yield return Until(() => Mode == Game1.Mode.Main_Menu && !Field<HighScores>("highScores").loadMoreScores, "the main menu", 20);
             yield return Wait(10);
@@ -162,6 +208,23 @@ namespace LinkPop.Tests
             while (Field<int>(menu, "selectedrow") != row)
                 yield return Press(Buttons.DPadDown);
             while (Field<int>(menu, "selectedcolumn") != column)
+                yield return Press(Buttons.DPadRight);
+            yield return Press(Buttons.A);
+        }
+
+        /// <summary>Opens the pause menu of a running game with Start and picks the item with the wanted action.</summary>
+        public IEnumerable PickPause(PuzzleLink game, PauseMenu.action wanted)
+        {
+            PauseMenu pause = Field<PauseMenu>(game, "pause");
+            if (!pause.show)
+                yield return Press(Buttons.Start);
+            yield return PickIn(pause, wanted);
+        }
+
+        /// <summary>Moves right through a pause or game-over menu to the wanted action and picks it.</summary>
+        public IEnumerable PickIn(PauseMenu menu, PauseMenu.action wanted)
+        {
+            while (Field<List<PauseMenu.action>>(menu, "menuAction")[Field<int>(menu, "selectedItem")] != wanted)
                 yield return Press(Buttons.DPadRight);
             yield return Press(Buttons.A);
         }
