@@ -6,10 +6,10 @@ using Microsoft.Xna.Framework.Graphics;
 namespace LinkPop
 {
     /// <summary>
-    /// One player against the computer. The human plays board 1 with the controller in use. The
-    /// computer plays board 2 with player two's moves (cursor one column at a time, fire a
-    /// connector, remove connectors), one move every cpuMoveTime seconds, so its links clear
-    /// blocks and punish board 1 as player two's would.
+    /// One player against the computer. The human plays board 1 as player one, whom the player
+    /// select sets to the controller in use. The computer plays board 2 with player two's moves
+    /// (cursor one column at a time, fire a connector, remove connectors), one move every
+    /// cpuMoveTime seconds, so its links clear blocks and punish board 1 as player two's would.
     /// </summary>
     public class VsCPU : TwoPlayer
     {
@@ -45,12 +45,6 @@ namespace LinkPop
             }
 
             return mode;
-        }
-
-        // board 1 is played with the controller in use, not player one's pad
-        internal override void updateKeyboard(GameTime elapsed)
-        {
-            updateKeyboard(elapsed, Game1.Mode.Vs_CPU);
         }
 
         internal override void Draw(SpriteBatch sBatch, GameTime gameTime, float aspectRatio)

@@ -23,7 +23,6 @@ namespace LinkPop.Tests
     {
         public Game1 Game;
         public int Frame;
-        Game1.Mode last;
         public string Storage;
 
         // Set in a child process, which runs only the Play call with this number.
@@ -111,7 +110,6 @@ namespace LinkPop.Tests
             public override void Draw(GameTime gameTime)
             {
                 run.Frame++;
-                if (Environment.GetEnvironmentVariable("TRACE") != null && run.last != run.Mode) { Console.Error.WriteLine(run.Frame + " " + run.Mode); run.last = run.Mode; }
                 if (run.Frame > maxFrames)
                     throw new TimeoutException("the script did not finish in " + maxFrames + " frames");
                 while (steps.Count > 0)
@@ -206,9 +204,9 @@ namespace LinkPop.Tests
         {
             Menu menu = Field<Menu>("mainMenu");
             while (Field<int>(menu, "selectedrow") != row)
-                yield return Press(Buttons.DPadDown);
+                yield return Press(Field<int>(menu, "selectedrow") > row ? Buttons.DPadUp : Buttons.DPadDown);
             while (Field<int>(menu, "selectedcolumn") != column)
-                yield return Press(Buttons.DPadRight);
+                yield return Press(Field<int>(menu, "selectedcolumn") > column ? Buttons.DPadLeft : Buttons.DPadRight);
             yield return Press(Buttons.A);
         }
 

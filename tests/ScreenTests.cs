@@ -1,0 +1,80 @@
+using System.Collections;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace LinkPop.Tests
+{
+    /// <summary>The purchase screen, player select, credits and ending, reached through Game1.</summary>
+    public class ScreenTests
+    {
+        [Fact]
+        public void InTrialEndlessShowsThePurchaseScreenWhichNeitherUnlocksNorStartsIt()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                yield return run.ToMenu();
+                yield return run.PickMenu(1, 1);
+                yield return run.Until(() => run.Mode == Game1.Mode.Purchase, "the purchase screen");
+                yield return run.Press(Buttons.A);
+                yield return run.Wait(20);
+                Assert.Equal(Game1.Mode.Purchase, run.Mode);
+                Assert.True(Guide.IsTrialMode);
+                yield return run.Press(Buttons.B);
+                yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the menu");
+                yield return run.Wait(30);
+                Assert.Equal(Game1.Mode.Main_Menu, run.Mode);
+            }
+        }
+
+        [Fact]
+        public void TheMenusCreditsItemShowsTheCreditsAndReturns()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                yield return run.ToMenu();
+                Guide.SimulateTrialMode = false;
+                yield return run.Wait(5);
+                yield return run.PickMenu(2, 2);
+                yield return run.Until(() => run.Mode == Game1.Mode.Credits, "the credits");
+                yield return run.Wait(60);
+                yield return run.Press(Buttons.B);
+                yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the menu");
+            }
+        }
+
+        [Fact]
+        public void CompletingStageAttacksLastLevelShowsTheEndingThenTheCreditsThenTheHighScores()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                yield return run.ToMenu();
+                Guide.SimulateTrialMode = false;
+                general.playedTutorial = true;
+                yield return run.PickMenu(0, 1);
+                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Stage_Attack, "stage attack");
+                PuzzleLink game = run.Field<PuzzleLink>("puzzleLink");
+                game.level = 6;
+                game.stage = 3;
+                game.isLevelComplete = true;
+                yield return run.Until(() => game.isLevelFullyComplete, "the level to finish", 30);
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Ending, "the ending");
+                yield return run.Wait(30);
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Credits, "the credits");
+                yield return run.Wait(30);
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.High_Score, "the high scores");
+            }
+        }
+    }
+}
