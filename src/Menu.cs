@@ -329,7 +329,7 @@ namespace LinkPop
                     }
                 }
 
-                String output2up = "";
+                String output2up = currentGamer;
                 //Find the center of the string
 
                 Vector2 FontOrigin1 = Font1.MeasureString(output2up) / 2;
