@@ -177,6 +177,18 @@ namespace LinkPop.Tests
                 yield return null;
         }
 
+        /// <summary>
+        /// Holds a button until the game has acted on it, then lets it go: in play the game repeats
+        /// a press held past 0.2 seconds, and some screens read input only now and then.
+        /// </summary>
+        public IEnumerable Hold(Buttons button, Func<bool> done, string what)
+        {
+            GamerServicesComponent.SetVirtualButton(PlayerIndex.One, button, true);
+            yield return Until(done, what, 3);
+            GamerServicesComponent.SetVirtualButton(PlayerIndex.One, button, false);
+            yield return Wait(4);
+        }
+
         /// <summary>Waits until the condition holds; fails after the given seconds of frames.</summary>
         public IEnumerable Until(Func<bool> condition, string what, float seconds = 10)
         {
@@ -197,6 +209,17 @@ namespace LinkPop.Tests
             yield return Press(Buttons.A);
             yield return Until(() => Mode == Game1.Mode.Main_Menu && !Field<HighScores>("highScores").loadMoreScores, "the main menu", 20);
             yield return Wait(10);
+        }
+
+        /// <summary>From the start of the program to level 1 of the mode at row, column of the menu, the tutorial taken as played.</summary>
+        public IEnumerable StartLevelOne(int row, int column, Game1.Mode mode)
+        {
+            yield return ToMenu();
+            general.playedTutorial = true;
+            yield return PickMenu(row, column);
+            yield return Until(() => Mode == Game1.Mode.Level_Select, "level select");
+            yield return Press(Buttons.A);
+            yield return Until(() => Mode == mode, mode.ToString());
         }
 
         /// <summary>Moves the menu cursor with the pad to the item at row, column and selects it.</summary>

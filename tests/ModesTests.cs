@@ -14,18 +14,6 @@ namespace LinkPop.Tests
     /// </summary>
     public class ModesTests
     {
-        /// <summary>
-        /// A press in play, held until the game has acted on it and then released, since the game
-        /// repeats a press held past 0.2 seconds.
-        /// </summary>
-        static IEnumerable Hold(GameRun run, Buttons button, Func<bool> done, string what)
-        {
-            GamerServicesComponent.SetVirtualButton(PlayerIndex.One, button, true);
-            yield return run.Until(done, what, 3);
-            GamerServicesComponent.SetVirtualButton(PlayerIndex.One, button, false);
-            yield return run.Wait(4);
-        }
-
         static int Prop(object owner, string name)
         {
             return (int)owner.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
@@ -51,13 +39,7 @@ namespace LinkPop.Tests
 
             IEnumerable Script(GameRun run)
             {
-                yield return run.ToMenu();
-                general.playedTutorial = true;
-                yield return run.PickMenu(0, 0);
-                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-                yield return run.Wait(20);
-                yield return run.Press(Buttons.A);
-                yield return run.Until(() => run.Mode == Game1.Mode.Line_Attack, "line attack");
+                yield return run.StartLevelOne(0, 0, Game1.Mode.Line_Attack);
                 LineAttack game = run.Field<LineAttack>("lineAttack");
                 Assert.Equal(10, Prop(game, "clearLineAt"));
                 yield return Countdown(run, game);
@@ -66,7 +48,7 @@ namespace LinkPop.Tests
                 while (game.linesServed < 8)
                 {
                     int served = game.linesServed;
-                    yield return Hold(run, Buttons.X, () => game.linesServed > served, "a line added");
+                    yield return run.Hold(Buttons.X, () => game.linesServed > served, "a line added");
                 }
                 foreach (PuzzleBlock b in game.grid)
                     Assert.True(b == null || b.colour != Color.White);
@@ -85,7 +67,7 @@ namespace LinkPop.Tests
 
                 // finishing stage 3 starts level 2, unlocked, with the line further down
                 game.stage = 3;
-                yield return Hold(run, Buttons.A, () => game.level == 2, "the next level");
+                yield return run.Hold(Buttons.A, () => game.level == 2, "the next level");
                 Assert.Equal(1, game.stage);
                 Assert.Equal(15, Prop(game, "clearLineAt"));
                 Assert.Equal(2, general.unlockedLineLevels);
@@ -93,7 +75,7 @@ namespace LinkPop.Tests
 
                 // blocks pushed off the top end the game
                 FillToTop(game, game.grid[0, 0]);
-                yield return Hold(run, Buttons.X, () => game.isGameOver, "game over");
+                yield return run.Hold(Buttons.X, () => game.isGameOver, "game over");
                 Assert.Equal(Game1.Mode.Line_Attack, run.Mode);
             }
         }
@@ -105,21 +87,15 @@ namespace LinkPop.Tests
 
             IEnumerable Script(GameRun run)
             {
-                yield return run.ToMenu();
-                general.playedTutorial = true;
                 Guide.SimulateTrialMode = false;
-                yield return run.PickMenu(1, 0);
-                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-                yield return run.Wait(20);
-                yield return run.Press(Buttons.A);
-                yield return run.Until(() => run.Mode == Game1.Mode.Dice_Attack, "dice attack");
+                yield return run.StartLevelOne(1, 0, Game1.Mode.Dice_Attack);
                 NumberAttack game = run.Field<NumberAttack>("numberAttack");
                 Assert.Equal(50, Prop(game, "chipsTarget"));
                 yield return Countdown(run, game);
 
                 // the lines carry dice
-                yield return Hold(run, Buttons.X, () => game.linesServed == 5, "a line added");
-                yield return Hold(run, Buttons.X, () => game.linesServed == 6, "a line added");
+                yield return run.Hold(Buttons.X, () => game.linesServed == 5, "a line added");
+                yield return run.Hold(Buttons.X, () => game.linesServed == 6, "a line added");
                 List<PuzzleBlock> dice = new List<PuzzleBlock>();
                 PuzzleBlock other = null;
                 foreach (PuzzleBlock b in game.grid)
@@ -142,8 +118,8 @@ namespace LinkPop.Tests
                 for (int c = 0; c < 3; c++)
                 {
                     if (c > 0)
-                        yield return Hold(run, Buttons.DPadRight, () => GameRun.Field<int>(game, "playerPosition") == c, "the cursor moved");
-                    yield return Hold(run, Buttons.A, () => game.grid[c, 1] != null || game.diceChips != 0, "a connector fired");
+                        yield return run.Hold(Buttons.DPadRight, () => GameRun.Field<int>(game, "playerPosition") == c, "the cursor moved");
+                    yield return run.Hold(Buttons.A, () => game.grid[c, 1] != null || game.diceChips != 0, "a connector fired");
                 }
                 Assert.Equal(25, game.diceChips);
                 Assert.Equal(new[] { 3, 4 }, game.dice.ToArray());
@@ -152,21 +128,21 @@ namespace LinkPop.Tests
 
                 // a row pushed off the top costs 10 chips instead of the game
                 FillToTop(game, other);
-                yield return Hold(run, Buttons.X, () => game.diceChips != 25, "a row pushed off");
+                yield return run.Hold(Buttons.X, () => game.diceChips != 25, "a row pushed off");
                 Assert.Equal(15, game.diceChips);
                 Assert.False(game.isGameOver);
 
                 // the target completes the stage, and the next starts from no chips
                 game.diceChips = 50;
                 yield return run.Until(() => game.isLevelFullyComplete, "stage complete");
-                yield return Hold(run, Buttons.A, () => game.stage == 2, "the next stage");
+                yield return run.Hold(Buttons.A, () => game.stage == 2, "the next stage");
                 Assert.Equal(75, Prop(game, "chipsTarget"));
                 Assert.Equal(0, game.diceChips);
                 yield return Countdown(run, game);
 
                 // below zero is bankrupt
                 FillToTop(game, game.grid[0, 0]);
-                yield return Hold(run, Buttons.X, () => game.isGameOver, "bankrupt");
+                yield return run.Hold(Buttons.X, () => game.isGameOver, "bankrupt");
                 Assert.Equal(-10, game.diceChips);
                 Assert.Equal("Bankrupt", game.GameOverText);
                 Assert.Equal(Game1.Mode.Dice_Attack, run.Mode);
@@ -227,7 +203,7 @@ namespace LinkPop.Tests
                 Assert.Null(game.grid2[1, 0]);
 
                 // Game1 leaves through the pause menu's quit
-                yield return Hold(run, Buttons.Start, () => game.pause.show, "the pause menu");
+                yield return run.Hold(Buttons.Start, () => game.pause.show, "the pause menu");
                 yield return run.Press(Buttons.DPadRight);
                 yield return run.Press(Buttons.A);
                 yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the main menu");

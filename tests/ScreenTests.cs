@@ -30,6 +30,29 @@ namespace LinkPop.Tests
         }
 
         [Fact]
+        public void AModesTutorialFromTheInstructionSelectCanBeDeclinedBackToTheSelect()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                yield return run.ToMenu();
+                general.playedTutorial = true;
+                yield return run.PickMenu(2, 1);
+                yield return run.Until(() => run.Mode == Game1.Mode.Instruction_Select, "the instruction select");
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Tutorial, "the tutorial");
+                yield return run.Wait(30);
+                // no to the general lessons, then no to the mode's
+                Tutorial tutorial = run.Field<Tutorial>("tutorial");
+                yield return run.Hold(Buttons.DPadRight, () => GameRun.Field<int>(tutorial, "selectedMenuItem") == 1, "no selected");
+                yield return run.Hold(Buttons.A, () => GameRun.Field<bool>(tutorial, "askingToPlayModeTutorial"), "the mode's question");
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Instruction_Select, "the instruction select again");
+            }
+        }
+
+        [Fact]
         public void TheMenusCreditsItemShowsTheCreditsAndReturns()
         {
             GameRun.Play(run => Script(run));
@@ -54,13 +77,8 @@ namespace LinkPop.Tests
 
             static IEnumerable Script(GameRun run)
             {
-                yield return run.ToMenu();
                 Guide.SimulateTrialMode = false;
-                general.playedTutorial = true;
-                yield return run.PickMenu(0, 1);
-                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-                yield return run.Press(Buttons.A);
-                yield return run.Until(() => run.Mode == Game1.Mode.Stage_Attack, "stage attack");
+                yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
                 PuzzleLink game = run.Field<PuzzleLink>("puzzleLink");
                 game.level = 6;
                 game.stage = 3;

@@ -20,12 +20,7 @@ namespace LinkPop.Tests
 
             static IEnumerable PlayAndQuit(GameRun run)
             {
-                yield return run.ToMenu();
-                general.playedTutorial = true;
-                yield return run.PickMenu(0, 1);
-                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-                yield return run.Press(Buttons.A);
-                yield return run.Until(() => run.Mode == Game1.Mode.Stage_Attack, "stage attack");
+                yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
                 yield return run.Wait(30);
                 yield return run.PickPause(run.Field<PuzzleLink>("puzzleLink"), PauseMenu.action.Quit_To_Menu);
                 yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the menu");

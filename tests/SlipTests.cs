@@ -13,16 +13,6 @@ namespace LinkPop.Tests
     /// <summary>Rules that the jobs rest on, where the code once gave a wrong result.</summary>
     public class SlipTests
     {
-        static IEnumerable StartFromMenu(GameRun run, int row, int column, Game1.Mode mode)
-        {
-            yield return run.ToMenu();
-            general.playedTutorial = true;
-            yield return run.PickMenu(row, column);
-            yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-            yield return run.Press(Buttons.A);
-            yield return run.Until(() => run.Mode == mode, mode.ToString());
-        }
-
         [Fact]
         public void InStageAttackEveryColumnRecordsTheColourAtItsLeft()
         {
@@ -30,7 +20,7 @@ namespace LinkPop.Tests
 
             static IEnumerable Script(GameRun run)
             {
-                yield return StartFromMenu(run, 0, 1, Game1.Mode.Stage_Attack);
+                yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
                 PuzzleLink game = run.Field<PuzzleLink>("puzzleLink");
                 yield return run.Until(() => !GameRun.Field<bool>(game, "isLevelStart"), "the countdown", 20);
                 PuzzleBlock[,] grid = GameRun.Field<PuzzleBlock[,]>(game, "grid");
@@ -65,8 +55,10 @@ namespace LinkPop.Tests
                 TwoPlayer game = run.Field<TwoPlayer>("twoPlayer");
                 Assert.Equal(unlocked, general.unlockedLevels);
 
-                yield return run.Press(Buttons.A, PlayerIndex.Two, 3);
+                GamerServicesComponent.SetVirtualButton(PlayerIndex.Two, Buttons.A, true);
+                yield return run.Until(() => GameRun.Field<Buttons>(game, "lastButtonPressed") == Buttons.A, "player two's press");
                 Assert.True(GameRun.Field<bool>(game, "isLevelStart"));
+                GamerServicesComponent.SetVirtualButton(PlayerIndex.Two, Buttons.A, false);
                 Assert.DoesNotContain(game.grid2.Cast<PuzzleBlock>(), b => b != null && b.isConnector);
 
                 // a chain of 8 from each side: 7 lines, as 3, 3 and 1
@@ -101,7 +93,7 @@ namespace LinkPop.Tests
 
             static IEnumerable Script(GameRun run)
             {
-                yield return StartFromMenu(run, 0, 2, Game1.Mode.Bomb_Attack);
+                yield return run.StartLevelOne(0, 2, Game1.Mode.Bomb_Attack);
                 Guide.SimulateTrialMode = false;
                 BombAttack game = run.Field<BombAttack>("bombAttack");
                 game.level = 6;
@@ -120,7 +112,7 @@ namespace LinkPop.Tests
 
             static IEnumerable Script(GameRun run)
             {
-                yield return StartFromMenu(run, 0, 2, Game1.Mode.Bomb_Attack);
+                yield return run.StartLevelOne(0, 2, Game1.Mode.Bomb_Attack);
                 BombAttack game = run.Field<BombAttack>("bombAttack");
                 yield return run.Until(() => GameRun.Field<int>(game, "bgOpacity") < 62, "the background to fade", 30);
                 game.stage = 3;
@@ -154,7 +146,10 @@ namespace LinkPop.Tests
                     scores.addScore(i, System.DateTime.Now, Game1.Mode.Stage_Attack);
                 yield return run.PickMenu(2, 0);
                 yield return run.Until(() => run.Mode == Game1.Mode.High_Score, "the high scores");
-                yield return run.Press(Buttons.DPadUp, PlayerIndex.One, 30);
+                // held for 0.4 seconds, under the 0.7 after which a held press repeats
+                GamerServicesComponent.SetVirtualButton(PlayerIndex.One, Buttons.DPadUp, true);
+                yield return run.Until(() => GameRun.Field<float>(scores, "mButtonHeldElapsed") > 0.4f, "a held Up");
+                GamerServicesComponent.SetVirtualButton(PlayerIndex.One, Buttons.DPadUp, false);
                 Assert.Equal(1, GameRun.Field<int>(scores, "posInTable"));
             }
         }

@@ -16,12 +16,7 @@ namespace LinkPop.Tests
 
             static IEnumerable Script(GameRun run)
             {
-                yield return run.ToMenu();
-                general.playedTutorial = true;
-                yield return run.PickMenu(0, 1);
-                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-                yield return run.Press(Buttons.A);
-                yield return run.Until(() => run.Mode == Game1.Mode.Stage_Attack, "stage attack");
+                yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
                 PuzzleLink game = run.Field<PuzzleLink>("puzzleLink");
                 yield return run.PickPause(game, PauseMenu.action.Music);
                 Assert.False(general.audioEnabled);
@@ -42,12 +37,7 @@ namespace LinkPop.Tests
 
             static IEnumerable Script(GameRun run)
             {
-                yield return run.ToMenu();
-                general.playedTutorial = true;
-                yield return run.PickMenu(0, 2);
-                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
-                yield return run.Press(Buttons.A);
-                yield return run.Until(() => run.Mode == Game1.Mode.Bomb_Attack, "bomb attack");
+                yield return run.StartLevelOne(0, 2, Game1.Mode.Bomb_Attack);
                 BombAttack game = run.Field<BombAttack>("bombAttack");
                 PuzzleBlock block = GameRun.Field<PuzzleBlock[,]>(game, "grid")[4, 0];
                 int lives = GameRun.Field<int>(game, "lives");
