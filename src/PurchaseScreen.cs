@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
@@ -14,15 +13,15 @@ namespace LinkPop
     /// </summary>
     public class PurchaseScreen
     {
-        float mButtonElapsed;
-        float mButtonHeldElapsed;
-        float yDeadZone = .5f;
-        int selectedItem = 0;
-        Keys lastKeyPressed = Keys.Z;
+        ChoiceMenu choices = new ChoiceMenu("Unlock Full Game", "Back");
         /// <summary>
         /// The button that closed the screen; Game1 hands it to the menu's latch.
         /// </summary>
-        public Buttons lastButtonPressed = Buttons.A;
+        public Buttons lastButtonPressed
+        {
+            get { return choices.lastButtonPressed; }
+            set { choices.lastButtonPressed = value; }
+        }
         /// <summary>
         /// Where the screen leaves to; set by Game1 before showing it.
         /// </summary>
@@ -36,10 +35,7 @@ namespace LinkPop
         SpriteFont Font1;
         Vector2 FontPos;
         Texture2D pointer, background, oldpaper, logolong, purchaseButton;
-        string[] menuItems = { "Unlock Full Game", "Back" };
         string message = "You need the full game for this.";
-        Random rand = new Random();
-        Color pointerCol = Color.White;
 
         public PurchaseScreen(Game game, Sound soundPlayer)
         {
@@ -65,10 +61,7 @@ namespace LinkPop
             {
                 showing = true;
                 leaving = false;
-                selectedItem = 0;
-                // the accept press that brought the player here is still held
-                lastKeyPressed = Keys.Z;
-                lastButtonPressed = Buttons.A;
+                choices.Open();
             }
 
             menuMusic.Update(elapsed);
@@ -83,7 +76,7 @@ namespace LinkPop
 
             if (leaving)
             {
-                if (Keyboard.GetState().IsKeyUp(lastKeyPressed) && GamePad.GetState(general.controllerInUse).IsButtonUp(lastButtonPressed))
+                if (Keyboard.GetState().IsKeyUp(choices.lastKeyPressed) && GamePad.GetState(general.controllerInUse).IsButtonUp(choices.lastButtonPressed))
                 {
                     showing = false;
                     if (Guide.IsTrialMode && startMode != Game1.Mode.Quit)
@@ -98,7 +91,14 @@ namespace LinkPop
             }
 
             if (!Guide.IsVisible)
-                updateKeyboard(elapsed);
+            {
+                ChoiceMenu.Choice choice = choices.Update(elapsed);
+                // The marketplace decides; the trial check above sees the result.
+                if (choice == ChoiceMenu.Choice.Accept && choices.selectedItem == 0)
+                    Guide.ShowMarketplace(general.controllerInUse);
+                else if (choice != ChoiceMenu.Choice.None)
+                    leaving = true;
+            }
             return Game1.Mode.Purchase;
         }
 
@@ -108,79 +108,11 @@ namespace LinkPop
             spriteBatch.Draw(logolong, new Rectangle(640 - logolong.Width / 2, 20, logolong.Width, logolong.Height), Color.White);
             spriteBatch.Draw(purchaseButton, new Rectangle(640 - purchaseButton.Width / 2, 300 - purchaseButton.Height / 2, purchaseButton.Width, purchaseButton.Height), Color.White);
 
-            drawShadowed(spriteBatch, message, FontPos, .8f, Color.White);
-            for (int i = 0; i < menuItems.Length; i++)
-            {
-                Vector2 pos = new Vector2(FontPos.X, FontPos.Y + 100 + i * Font1.LineSpacing);
-                drawShadowed(spriteBatch, menuItems[i], pos, 1f, i == selectedItem ? pointerCol : Color.White);
-                if (i == selectedItem)
-                    spriteBatch.Draw(pointer, new Rectangle((int)(pos.X + Font1.MeasureString(menuItems[i]).X / 2) + 20,
-                        (int)pos.Y - pointer.Height / 2, pointer.Width, pointer.Height), pointerCol);
-            }
+            Vector2 origin = Font1.MeasureString(message) / 2;
+            spriteBatch.DrawString(Font1, message, FontPos + new Vector2(3, 3), Color.Black, 0, origin, .8f, SpriteEffects.None, .5f);
+            spriteBatch.DrawString(Font1, message, FontPos, Color.White, 0, origin, .8f, SpriteEffects.None, .5f);
+            choices.Draw(spriteBatch, Font1, pointer, FontPos + new Vector2(0, 100));
             spriteBatch.Draw(oldpaper, new Vector2(0, 0), new Color(Color.White, 60));
-        }
-
-        // Centred text with a black copy 3 pixels down and right as its shadow.
-        private void drawShadowed(SpriteBatch spriteBatch, string text, Vector2 pos, float scale, Color colour)
-        {
-            Vector2 origin = Font1.MeasureString(text) / 2;
-            spriteBatch.DrawString(Font1, text, pos + new Vector2(3, 3), Color.Black, 0, origin, scale, SpriteEffects.None, .5f);
-            spriteBatch.DrawString(Font1, text, pos, colour, 0, origin, scale, SpriteEffects.None, .5f);
-        }
-
-        private void updateKeyboard(float elapsed)
-        {
-            KeyboardState keyboard = Keyboard.GetState();
-            GamePadState aState = GamePad.GetState(general.controllerInUse);
-            mButtonElapsed += elapsed;
-
-            // A released input, or one held past 0.7 s, can act again.
-            if ((keyboard.IsKeyUp(lastKeyPressed) && aState.IsButtonUp(lastButtonPressed)) || mButtonHeldElapsed > .7f)
-            {
-                lastKeyPressed = Keys.None;
-                lastButtonPressed = Buttons.BigButton;
-            }
-            if (keyboard.IsKeyDown(lastKeyPressed) || aState.IsButtonDown(lastButtonPressed))
-                mButtonHeldElapsed += elapsed;
-            else
-                mButtonHeldElapsed = 0;
-
-            if (mButtonElapsed <= .1)
-                return;
-            mButtonElapsed = 0;
-
-            bool up = keyboard.IsKeyDown(Keys.Up) || aState.IsButtonDown(Buttons.DPadUp) || aState.ThumbSticks.Left.Y >= yDeadZone;
-            bool down = keyboard.IsKeyDown(Keys.Down) || aState.IsButtonDown(Buttons.DPadDown) || aState.ThumbSticks.Left.Y <= -yDeadZone;
-            // two items, so up and down both switch to the other one
-            if ((up && lastKeyPressed != Keys.Up && lastButtonPressed != Buttons.DPadUp && lastButtonPressed != Buttons.LeftThumbstickUp) ||
-                (down && lastKeyPressed != Keys.Down && lastButtonPressed != Buttons.DPadDown && lastButtonPressed != Buttons.LeftThumbstickDown))
-            {
-                selectedItem = 1 - selectedItem;
-                lastKeyPressed = up ? Keys.Up : Keys.Down;
-                if (up)
-                    lastButtonPressed = aState.ThumbSticks.Left.Y >= yDeadZone ? Buttons.LeftThumbstickUp : Buttons.DPadUp;
-                else
-                    lastButtonPressed = aState.ThumbSticks.Left.Y <= -yDeadZone ? Buttons.LeftThumbstickDown : Buttons.DPadDown;
-                pointerCol = new Color((byte)rand.Next(255), (byte)rand.Next(255), (byte)rand.Next(255));
-            }
-
-            if ((keyboard.IsKeyDown(Keys.Z) || aState.IsButtonDown(Buttons.A)) && lastKeyPressed != Keys.Z && lastButtonPressed != Buttons.A)
-            {
-                lastKeyPressed = Keys.Z;
-                lastButtonPressed = Buttons.A;
-                mButtonHeldElapsed = 0;
-                // The marketplace decides; the trial check above sees the result.
-                if (selectedItem == 0)
-                    Guide.ShowMarketplace(general.controllerInUse);
-                else
-                    leaving = true;
-            }
-            else if ((keyboard.IsKeyDown(Keys.X) || aState.IsButtonDown(Buttons.B)) && lastKeyPressed != Keys.X && lastButtonPressed != Buttons.B)
-            {
-                lastKeyPressed = Keys.X;
-                lastButtonPressed = Buttons.B;
-                leaving = true;
-            }
         }
     }
 }

@@ -161,7 +161,7 @@ namespace LinkPop.Tests
                 yield return run.PickMenu(1, 2);
                 yield return run.Until(() => run.Mode == Game1.Mode.Player_Select, "player select");
                 yield return run.Wait(30);
-                while (GameRun.Field<int>(run.Field<PlayerSelect>("playerSelect"), "selectedItem") != 1)
+                while (GameRun.Field<ChoiceMenu>(run.Field<PlayerSelect>("playerSelect"), "choices").selectedItem != 1)
                     yield return run.Press(Buttons.DPadDown, PlayerIndex.One, 12);
                 yield return run.Press(Buttons.A, PlayerIndex.One, 12);
                 yield return run.Until(() => run.Mode == Game1.Mode.Vs_CPU, "vs cpu");
