@@ -67,7 +67,7 @@ namespace LinkPop
 
             string fps = string.Format("fps: {0}", frameRate);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // The black copy one pixel down and right goes first so the white text drawn over it
             // gets a drop shadow.

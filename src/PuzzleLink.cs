@@ -1263,7 +1263,7 @@ for whom it can feel trust and reverence.""
                 //avatar end 
 
                 sBatch.End();
-                sBatch.Begin();
+                sBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 avRenderer.World = Matrix.CreateRotationY(MathHelper.ToRadians(180));
                 avRenderer.Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(45.0f), aspectRatio, 0.01f, 200f);
