@@ -1030,6 +1030,8 @@ namespace LinkPop
                 currentMode = newMode;
                 if (newMode != Mode.Player_Select)
                 {
+                    if (newMode == Mode.Two_Player || newMode == Mode.Vs_CPU)
+                        soundPlayer.stopCue(0);
                     changeMode();
                 }
             }

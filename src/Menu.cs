@@ -191,6 +191,7 @@ namespace LinkPop
                 if (nn != null)
                     returned = nn.Value;
             }
+            menuMusic.playCue(0);
             menuMusic.Update(elapsed);
             // Starts the menu music on cue slot 0 if none exists. When a cue finishes, a new cue
             // with the same name is made so the music keeps looping.

@@ -1,4 +1,6 @@
 using System.Collections;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -49,6 +51,38 @@ namespace LinkPop.Tests
                 yield return run.Hold(Buttons.A, () => GameRun.Field<bool>(tutorial, "askingToPlayModeTutorial"), "the mode's question");
                 yield return run.Press(Buttons.A);
                 yield return run.Until(() => run.Mode == Game1.Mode.Instruction_Select, "the instruction select again");
+            }
+        }
+
+        [Fact]
+        public void TheMenuMusicIsHeardAgainAfterAGameAndStopsWhenAVsCpuMatchStarts()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                Guide.SimulateTrialMode = false;
+                yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
+                yield return run.Wait(30);
+                yield return run.PickPause(run.Field<PuzzleLink>("puzzleLink"), PauseMenu.action.Quit_To_Menu);
+                yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the menu");
+                yield return run.Wait(5);
+                Sound music = run.Field<Sound>("soundPlayer");
+                Assert.Equal(1f, GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").Volume);
+
+                yield return run.PickMenu(1, 2);
+                yield return run.Until(() => run.Mode == Game1.Mode.Player_Select, "player select");
+                yield return run.Wait(30);
+                // the placeholder cue is a blip; looped, it plays on as the menu's music does until stopped
+                GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").IsLooped = true;
+                music.stopCue(0);
+                music.playCue(0);
+                while (GameRun.Field<ChoiceMenu>(run.Field<PlayerSelect>("playerSelect"), "choices").selectedItem != 1)
+                    yield return run.Press(Buttons.DPadDown, PlayerIndex.One, 12);
+                yield return run.Press(Buttons.A, PlayerIndex.One, 12);
+                yield return run.Until(() => run.Mode == Game1.Mode.Vs_CPU, "vs cpu");
+                yield return run.Wait(30);
+                Assert.False(music.getCue(0).IsPlaying);
             }
         }
 
