@@ -1,5 +1,5 @@
 // Stand-in for the Xbox 360's Xbox Live sign-in and Guide services, which do not exist on this
-// platform: one local profile (named after this machine's user) signs in on pad One, the Guide's
+// platform: one local profile (named after this machine's user) signs in on every pad, the Guide's
 // storage selector and message box answer at once, and the game always runs as a trial unless a
 // test clears Guide.SimulateTrialMode. The component also stands in for the pads that are always
 // plugged into the console: when none is connected it attaches two SDL virtual game controllers.
@@ -171,7 +171,10 @@ namespace Microsoft.Xna.Framework.GamerServices
             get { return false; }
         }
 
-        /// <summary>Signs this machine's user in on pad One at once.</summary>
+        /// <summary>
+        /// Signs this machine's user in at once on every pad, since the call does not say which pad
+        /// asked.
+        /// </summary>
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
             if (Gamer.SignedInGamers[PlayerIndex.One] == null)
@@ -179,7 +182,8 @@ namespace Microsoft.Xna.Framework.GamerServices
                 SignedInGamer gamer = new SignedInGamer();
                 gamer.Gamertag = Environment.UserName;
                 gamer.Avatar = AvatarDescription.CreateRandom();
-                Gamer.SignedInGamers[PlayerIndex.One] = gamer;
+                for (PlayerIndex pad = PlayerIndex.One; pad <= PlayerIndex.Four; pad++)
+                    Gamer.SignedInGamers[pad] = gamer;
             }
         }
 

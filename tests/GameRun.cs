@@ -201,12 +201,12 @@ namespace LinkPop.Tests
             }
         }
 
-        /// <summary>From the start of the program: past the intro, A at the start screen, scores loaded, main menu.</summary>
-        public IEnumerable ToMenu()
+        /// <summary>From the start of the program: past the intro, A on the pad at the start screen, scores loaded, main menu.</summary>
+        public IEnumerable ToMenu(PlayerIndex pad = PlayerIndex.One)
         {
             yield return Until(() => Mode == Game1.Mode.Start, "the start screen", 20);
             yield return Wait(70);
-            yield return Press(Buttons.A);
+            yield return Press(Buttons.A, pad);
             yield return Until(() => Mode == Game1.Mode.Main_Menu && !Field<HighScores>("highScores").loadMoreScores, "the main menu", 20);
             yield return Wait(10);
         }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -33,6 +34,20 @@ namespace LinkPop.Tests
                 List<Score> scores = GameRun.Field<List<Score>>(run.Field<HighScores>("highScores"), "scores");
                 // the tables' own seeded entries are dated year 1
                 Assert.Contains(scores, s => s.tag == Environment.UserName && s.time.Year == DateTime.Now.Year);
+            }
+        }
+
+        [Fact]
+        public void APressOnPadTwoAtTheStartScreenSignsInAndStaysOnTheMainMenu()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                yield return run.ToMenu(PlayerIndex.Two);
+                yield return run.Wait(60);
+                Assert.Equal(Game1.Mode.Main_Menu, run.Mode);
+                Assert.Equal(PlayerIndex.Two, general.controllerInUse);
             }
         }
 
