@@ -563,6 +563,7 @@ namespace LinkPop
                 }
                 else if (newMode == Mode.Instruction_Select)
                 {
+                    instructionSelect.resetCooloff();
                     currentMode = Mode.Instruction_Select;
                 }
                 else if (newMode == Mode.Dice_Attack)//go to the level select for dice attack
@@ -612,6 +613,7 @@ namespace LinkPop
 
 
                     instructions.isFromMenu = false;
+                    instructionSelect.resetCooloff();
                     tutorial.stopMusic();
                     
                     soundPlayer.stopCue(0);

@@ -572,7 +572,9 @@ namespace LinkPop
                 if (fs != null)
                     fs.Close();
             }
-            // These assignments run after the try block, so they also run when reading failed.
+            // When reading failed the tables are left as they were; madLoadingError reports it.
+            if (scores == null)
+                return;
             this.scores = scores[0];
             linescores = scores[1];
             bombscores = scores[2];
@@ -650,6 +652,11 @@ namespace LinkPop
                     currentlySaving = Game1.Mode.Ending;
                 }
             }
+            else
+            {
+                // The Guide is showing, so the next Update starts this save again.
+                currentlySaving = Game1.Mode.Ending;
+            }
         }
         /// <summary>
         /// Completes the device selector that doPreLoad opened. If no connected device was chosen,
@@ -684,7 +691,9 @@ namespace LinkPop
                 loadTheFollowing.Add(Game1.Mode.Stage_Attack);
         }
         /// <summary>
-        /// AsyncState carries the mode that SerializeScores passed in.
+        /// AsyncState carries the mode that SerializeScores passed in. When no device is chosen the
+        /// queued save is dropped, so the next request asks again; when the Guide is still showing,
+        /// the next Update starts the save again.
         /// </summary>
         public void SerialiseCallBack(IAsyncResult result)
         {
@@ -698,7 +707,10 @@ namespace LinkPop
                     finallyDoTheSave(serialiseWhat);
 
                 }
+                else if (saveTheFollowing.Count > 0)
+                    saveTheFollowing.RemoveAt(0);
             }
+            currentlySaving = Game1.Mode.Start;
         }
         /// <summary>
         /// Always writes all five tables and the settings, whatever mode is given. The file is

@@ -181,6 +181,7 @@ namespace LinkPop
 
             if (returnValue == -2)
             {
+                currentScreen = 0;
                 return cameFrom;
             }
 
@@ -268,8 +269,8 @@ namespace LinkPop
                 mButtonHeldElapsed = 0.000f;
             }
 
-            // Keyboard input listener
-            if (mButtonElapsed > 0.1)
+            // Keyboard input listener, once the cool-off since the screen opened has passed
+            if (mButtonElapsed > 0.1 && buttonCoolOff > 0.5f)
             {
                 mButtonElapsed = 0;
 

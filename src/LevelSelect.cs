@@ -150,7 +150,7 @@ namespace LinkPop
                     menuMusic.newCue(0, name);
                 }
 
-            if (returnVal >= 1)
+            if (returnVal >= 0)
                 menuMusic.stopCue(0);
 
             // -1 means nothing was chosen this frame and -2 means back. Any other value is the

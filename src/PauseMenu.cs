@@ -234,9 +234,9 @@ namespace LinkPop
                     }
 
                     Rectangle positionOfImage = new Rectangle(0, 0, menuGraphic[imageNumber].Height, menuGraphic[imageNumber].Height);
-                    // Images step 250 px apart but the row is centred as if 200 apart; with 3
-                    // items they sit at X 340, 590 and 840.
-                    positionOfImage.X = 640 - (((menuGraphic.Count * 200) / 2)) + (imageNumber * 250);
+                    // Images step 250 px apart and the row is centred on that step; with 3 items
+                    // they sit at X 265, 515 and 765.
+                    positionOfImage.X = 640 - (((menuGraphic.Count * 250) / 2)) + (imageNumber * 250);
                     positionOfImage.Y = 350;
 
                     if (selectedItem == imageNumber)
@@ -261,15 +261,20 @@ namespace LinkPop
 
             // get the height and width we need to place the pointer next to the selected item
             Vector2 pointPos = new Vector2(0, pointer.Height / 2);
-            // Pointer X is measured from the raw enum name, underscores included, plus any ON/OFF
-            // width; Y steps one LineSpacing per item index.
+            // Pointer X is measured from the shown label plus any ON/OFF width; Y steps one
+            // LineSpacing per item index.
             Rectangle rect = new Rectangle(
-                            (int)(extraXForPointer + basePosition.X + Font1.MeasureString(menuAction[selectedItem].ToString()).X) + additionalSpace - (int)originPos.X / 2,
+                            (int)(extraXForPointer + basePosition.X + Font1.MeasureString(menuAction[selectedItem].ToString().Replace('_', ' ')).X) + additionalSpace - (int)originPos.X / 2,
                             (int)(basePosition.Y - Font1.MeasureString(menuItems).Y / 2) + (selectedItem * Font1.LineSpacing) - 10,
                             pointer.Width,
                             pointer.Height);
 
             Vector2 messagePos = new Vector2(630, 510 + addExtraToY);
+
+            theSpriteBatch.DrawString(Font1, menuItems, basePosition, Color.White, 0, originPos, 1f, SpriteEffects.None, 0.5f);
+            theSpriteBatch.Draw(pointer, rect, null, pointerCol, 0, pointPos, SpriteEffects.None, 0);
+            string text = message[menuAction[selectedItem]];
+            theSpriteBatch.DrawString(Font1, text, messagePos, Color.White, 0, Font1.MeasureString(text) / 2, 1f, SpriteEffects.None, 0.5f);
         }
 
         // update the menu
@@ -413,10 +418,9 @@ namespace LinkPop
                 }
 
                 // return back to game
-                if (keyboard.IsKeyDown(Keys.Escape) || gstate.IsButtonDown(Buttons.Back))
+                if ((keyboard.IsKeyDown(Keys.Escape) || gstate.IsButtonDown(Buttons.Back)) &&
+                    lastKeyPressed != Keys.Escape && lastButtonPressed != Buttons.Back)
                 {
-                    // Unlike the other inputs, Escape and Back are not checked against the latch,
-                    // so they act on every 0.1 poll while held.
                     mButtonHeldElapsed = 0;
                     lastKeyPressed = Keys.Escape;
                     lastButtonPressed = Buttons.Back;

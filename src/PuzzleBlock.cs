@@ -209,7 +209,7 @@ namespace LinkPop
             sBatch.Draw(useThisTex, new Vector2(position.X, position.Y), source, drawThisCol, 0, origin, scale, SpriteEffects.None, 0);
             
                 // if its a bomb, draw the count down to explosion        
-            if (bBomb == true && currentState != blockState.removing)
+            if (bBomb == true && currentState != blockState.removing && currentState != blockState.removed)
             {
                 // The countdown is hidden once removal starts and drawn slightly up and left of
                 // the centre.

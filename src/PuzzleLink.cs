@@ -208,7 +208,7 @@ namespace LinkPop
 
             if (avDesc == null)
             {
-                if (Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers.Count > 0)
+                if (Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers.Count > 0 && Gamer.SignedInGamers[general.controllerInUse] != null)
                 {
                     avDesc = Gamer.SignedInGamers[general.controllerInUse].Avatar;
                 }
@@ -1119,13 +1119,13 @@ for whom it can feel trust and reverence.""
                     offset = new Vector2(0, -90);
                 }
 
-                sBatch.DrawString(punkSmall, "COMBO", new Vector2(xPos + offset.X + 494 - fontStampSmall.MeasureString("COMBO").X / 2, yPos + offset.Y + 200), Color.White);
+                sBatch.DrawString(punkSmall, "COMBO", new Vector2(xPos + offset.X + 494 - punkSmall.MeasureString("COMBO").X / 2, yPos + offset.Y + 200), Color.White);
                 sBatch.DrawString(fontStampLarge, multiplier.ToString(), new Vector2(xPos + offset.X + 510 - fontStampLarge.MeasureString(multiplier.ToString()).X / 2, yPos + offset.Y + 220), Color.White);
 
                 if (twoPlayer)
                 {
                     offset = new Vector2(0, 90 + 66);
-                    sBatch.DrawString(punkSmall, "COMBO", new Vector2(xPos + offset.X + 494 - fontStampSmall.MeasureString("COMBO").X / 2, yPos + offset.Y + 200), Color.White);
+                    sBatch.DrawString(punkSmall, "COMBO", new Vector2(xPos + offset.X + 494 - punkSmall.MeasureString("COMBO").X / 2, yPos + offset.Y + 200), Color.White);
                     sBatch.DrawString(fontStampLarge, multiplierPlayerTwo.ToString(), new Vector2(xPos + offset.X + 510 - fontStampLarge.MeasureString(multiplierPlayerTwo.ToString()).X / 2, yPos + offset.Y + 220), Color.White);
                 }
 

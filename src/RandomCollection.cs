@@ -56,10 +56,10 @@ namespace LinkPop
                 {
                     objList[i].Update(elapsed);
 
-                    // After RemoveAt, i still advances, so the next element is skipped this frame
-                    // and checked on the following one.
+                    // After RemoveAt, i steps back so the element shifted into this slot is
+                    // updated this frame too.
                     if (!objList[i].isActive(screenSize))
-                        objList.RemoveAt(i);
+                        objList.RemoveAt(i--);
                 }
             }
         }

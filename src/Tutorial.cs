@@ -604,6 +604,7 @@ namespace LinkPop
                     if ((kState.IsKeyDown(Keys.A) || gState.IsButtonDown(Buttons.Y)) &&
                         (tlastKeyPressed != Keys.A && tlastButtonPressed != Buttons.Y))
                     {
+                        tlastKeyPressed = Keys.A;
                         tlastButtonPressed = Buttons.Y;
                         if (askingToPlayGeneralTutorial == true || askingToPlayModeTutorial == true)
                         {

@@ -178,6 +178,29 @@ namespace LinkPop.Tests
         }
 
         /// <summary>
+        /// Holds a keyboard key down, through the key list the window keeps, until the game has
+        /// acted on it if a condition is given, then for some frames more, then lets it go.
+        /// </summary>
+        public IEnumerable PressKey(Keys key, int frames = 8, Func<bool> acted = null)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            keys.Add(key);
+            if (acted != null)
+                yield return Until(acted, "the game to act on " + key);
+            yield return Wait(frames);
+            keys.Remove(key);
+            yield return Wait(8);
+        }
+
+        /// <summary>How many near-white pixels the frame just drawn has in the area.</summary>
+        public int WhitePixels(Rectangle area)
+        {
+            Color[] pixels = new Color[area.Width * area.Height];
+            Game.GraphicsDevice.GetBackBufferData(area, pixels, 0, pixels.Length);
+            return pixels.Count(p => p.R > 230 && p.G > 230 && p.B > 230);
+        }
+
+        /// <summary>
         /// Holds a button until the game has acted on it, then lets it go: in play the game repeats
         /// a press held past 0.2 seconds, and some screens read input only now and then.
         /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LinkPop.Tests
 {
-    /// <summary>The purchase screen, player select, credits and ending, reached through Game1.</summary>
+    /// <summary>The instruction select, tutorial, purchase screen, player select, credits and ending, reached through Game1.</summary>
     public class ScreenTests
     {
         [Fact]
@@ -32,7 +32,7 @@ namespace LinkPop.Tests
         }
 
         [Fact]
-        public void AModesTutorialFromTheInstructionSelectCanBeDeclinedBackToTheSelect()
+        public void TheInstructionSelectTakesNoKeyStillHeldFromTheMenuAndAModesTutorialCanBeDeclinedBackToIt()
         {
             GameRun.Play(run => Script(run));
 
@@ -42,6 +42,13 @@ namespace LinkPop.Tests
                 general.playedTutorial = true;
                 yield return run.PickMenu(2, 1);
                 yield return run.Until(() => run.Mode == Game1.Mode.Instruction_Select, "the instruction select");
+                yield return run.Wait(40);
+                yield return run.Press(Buttons.B);
+                yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the menu");
+                yield return run.Wait(30);
+                yield return run.PressKey(Keys.Z, 8, () => run.Mode == Game1.Mode.Instruction_Select);
+                yield return run.Wait(40);
+                Assert.Equal(Game1.Mode.Instruction_Select, run.Mode);
                 yield return run.Press(Buttons.A);
                 yield return run.Until(() => run.Mode == Game1.Mode.Tutorial, "the tutorial");
                 yield return run.Wait(30);
@@ -55,25 +62,52 @@ namespace LinkPop.Tests
         }
 
         [Fact]
-        public void TheMenuMusicIsHeardAgainAfterAGameAndStopsWhenAVsCpuMatchStarts()
+        public void HoldingTheKeyboardsContinueKeyMovesTheTutorialOnOneText()
+        {
+            GameRun.Play(run => Script(run));
+
+            static IEnumerable Script(GameRun run)
+            {
+                yield return run.ToMenu();
+                yield return run.PickMenu(0, 1);
+                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Tutorial, "the tutorial");
+                Tutorial tutorial = run.Field<Tutorial>("tutorial");
+                yield return run.PressKey(Keys.A, 5, () => GameRun.Field<int>(tutorial, "currentTexts") > 0);
+                Assert.Equal(1, GameRun.Field<int>(tutorial, "currentTexts"));
+            }
+        }
+
+        [Fact]
+        public void TheMenuMusicStopsWhenLevelOneStartsIsHeardAgainAfterTheGameAndStopsWhenAVsCpuMatchStarts()
         {
             GameRun.Play(run => Script(run));
 
             static IEnumerable Script(GameRun run)
             {
                 Guide.SimulateTrialMode = false;
-                yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
+                yield return run.ToMenu();
+                general.playedTutorial = true;
+                yield return run.PickMenu(0, 1);
+                yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
+                Sound music = run.Field<Sound>("soundPlayer");
+                // the placeholder cue is a blip; looped, it plays on as the menu's music does until stopped
+                GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").IsLooped = true;
+                music.stopCue(0);
+                music.playCue(0);
+                yield return run.Press(Buttons.A);
+                yield return run.Until(() => run.Mode == Game1.Mode.Stage_Attack, "level one");
+                Assert.False(music.getCue(0).IsPlaying);
                 yield return run.Wait(30);
                 yield return run.PickPause(run.Field<PuzzleLink>("puzzleLink"), PauseMenu.action.Quit_To_Menu);
                 yield return run.Until(() => run.Mode == Game1.Mode.Main_Menu, "the menu");
                 yield return run.Wait(5);
-                Sound music = run.Field<Sound>("soundPlayer");
                 Assert.Equal(1f, GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").Volume);
 
                 yield return run.PickMenu(1, 2);
                 yield return run.Until(() => run.Mode == Game1.Mode.Player_Select, "player select");
                 yield return run.Wait(30);
-                // the placeholder cue is a blip; looped, it plays on as the menu's music does until stopped
                 GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").IsLooped = true;
                 music.stopCue(0);
                 music.playCue(0);

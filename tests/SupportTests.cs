@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -10,7 +11,7 @@ namespace LinkPop.Tests
     public class SupportTests
     {
         [Fact]
-        public void MusicTurnedOffInThePauseMenuStaysOffWhenTheNextStageStartsItsMusic()
+        public void ThePauseMenuShowsTheItemsMessageAndMusicTurnedOffThereStaysOffWhenTheNextStageStartsItsMusic()
         {
             GameRun.Play(run => Script(run));
 
@@ -18,6 +19,8 @@ namespace LinkPop.Tests
             {
                 yield return run.StartLevelOne(0, 1, Game1.Mode.Stage_Attack);
                 PuzzleLink game = run.Field<PuzzleLink>("puzzleLink");
+                yield return run.Press(Buttons.Start);
+                Assert.True(run.WhitePixels(new Rectangle(420, 645, 420, 35)) > 200, "the selected item's message is drawn");
                 yield return run.PickPause(game, PauseMenu.action.Music);
                 Assert.False(general.audioEnabled);
                 yield return run.PickIn(GameRun.Field<PauseMenu>(game, "pause"), PauseMenu.action.Return_To_Game);
