@@ -92,10 +92,7 @@ namespace LinkPop.Tests
                 yield return run.PickMenu(0, 1);
                 yield return run.Until(() => run.Mode == Game1.Mode.Level_Select, "level select");
                 Sound music = run.Field<Sound>("soundPlayer");
-                // the placeholder cue is a blip; looped, it plays on as the menu's music does until stopped
-                GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").IsLooped = true;
-                music.stopCue(0);
-                music.playCue(0);
+                LoopTheMenuMusic(music);
                 yield return run.Press(Buttons.A);
                 yield return run.Until(() => run.Mode == Game1.Mode.Stage_Attack, "level one");
                 Assert.False(music.getCue(0).IsPlaying);
@@ -108,15 +105,21 @@ namespace LinkPop.Tests
                 yield return run.PickMenu(1, 2);
                 yield return run.Until(() => run.Mode == Game1.Mode.Player_Select, "player select");
                 yield return run.Wait(30);
-                GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").IsLooped = true;
-                music.stopCue(0);
-                music.playCue(0);
+                LoopTheMenuMusic(music);
                 while (GameRun.Field<ChoiceMenu>(run.Field<PlayerSelect>("playerSelect"), "choices").selectedItem != 1)
                     yield return run.Press(Buttons.DPadDown, PlayerIndex.One, 12);
                 yield return run.Press(Buttons.A, PlayerIndex.One, 12);
                 yield return run.Until(() => run.Mode == Game1.Mode.Vs_CPU, "vs cpu");
                 yield return run.Wait(30);
                 Assert.False(music.getCue(0).IsPlaying);
+            }
+
+            // the placeholder cue is a blip; looped, it plays on as the menu's music does until stopped
+            static void LoopTheMenuMusic(Sound music)
+            {
+                GameRun.Field<SoundEffectInstance>(music.getCue(0), "instance").IsLooped = true;
+                music.stopCue(0);
+                music.playCue(0);
             }
         }
 
