@@ -13,7 +13,6 @@ namespace LinkPop
         {
             rumble = new GamePadRumble(general.player2);
             ContentManager content = new ContentManager(game.Services);
-            var graphicsDevice = game.GraphicsDevice;
             content.RootDirectory = "Content";
             guide = content.Load<Texture2D>("guide");
             triangle = content.Load<Texture2D>("puzzleBlockPlayer");
@@ -44,30 +43,30 @@ namespace LinkPop
             isLevelStartQuote = false;
             // getPunishment is read once per frame; one is subtracted before splitting, so a value
             // of 1 or less queues nothing.
-            int num = getPunishment - 1;
-            if (num > 0)
+            int punishment = getPunishment - 1;
+            if (punishment > 0)
             {
-                // Splits the count into queued penalties: num / 3 entries of size 3, then the
-                // remainder as one of size 2 or 1. For num = 7 that queues two 3s and one 1.
-                int num2 = num / 3;
-                int num3 = num % 3 / 2;
-                int num4 = num % 3 % 2;
-                for (int i = 0; i < num2; i++)
+                // Splits the count into queued penalties: punishment / 3 entries of size 3, then the
+                // remainder as one of size 2 or 1. For punishment = 7 that queues two 3s and one 1.
+                int threeLineUses = punishment / 3;
+                int twoLineUses = punishment % 3 / 2;
+                int oneLineUses = punishment % 3 % 2;
+                for (int i = 0; i < threeLineUses; i++)
                 {
                     punishments2.Add(3);
                 }
-                for (int i = 0; i < num3; i++)
+                for (int i = 0; i < twoLineUses; i++)
                 {
                     punishments2.Add(2);
                 }
-                for (int i = 0; i < num4; i++)
+                for (int i = 0; i < oneLineUses; i++)
                 {
                     punishments2.Add(1);
                 }
             }
             float seconds = (float) gameTime.ElapsedGameTime.TotalSeconds;
             rumble.Update(ref seconds);
-            bool flag = false;
+            bool shouldDrop = false;
             waitingToDrop = false;
             // Only rows 0 to 9 are updated here, while the grid and Draw use 11 rows, so blocks in
             // row 10 are drawn but never updated in this loop.
@@ -84,7 +83,7 @@ namespace LinkPop
                         }
                         if (grid2[j, k].state == PuzzleBlock.blockState.removed)
                         {
-                            flag = true;
+                            shouldDrop = true;
                             // A removed block is cleared straight away so the drop below sees an
                             // empty cell.
                             grid2[j, k] = null;
@@ -96,7 +95,7 @@ namespace LinkPop
             // only when nothing dropped and nothing is still removing. At that point the
             // multiplier is handed to base.Update as the punishment strength, and the pending
             // score is banked.
-            if (flag)
+            if (shouldDrop)
             {
                 currentConnectorColour2 = DropDownBlocks(grid2, currentConnectorColour2);
                 // noDrops counts consecutive frames with a drop and resets only when the chain
@@ -113,7 +112,7 @@ namespace LinkPop
             }
             // Checked after the chain counter changes: once four or more drops have happened in a
             // row and no block is still removing, this player receives the next queued penalty.
-            if (flag && !waitingToDrop && noDrops >= 4)
+            if (shouldDrop && !waitingToDrop && noDrops >= 4)
             {
                 dealPunishment2();
             }
@@ -158,23 +157,23 @@ namespace LinkPop
                     // 45 is the pixel width of a cell; the guide follows player two's column.
                     sBatch.Draw(guide, new Rectangle(xPos2 - 6 + 45 * playerPosition2, yPos2, guide.Width, guide.Height), Color.White);
                 }
-                bool connectorsInBottomRow = false;
-                bool connectorsInSecondRow = false;
+                bool forceWarning = false;
+                bool forceSevereWarning = false;
                 for (int i = 0; i < 9; i++)
                 {
-                    bool blockBelow = false;
-                    bool rowBelow = false;
-                    // Despite their names, blockBelow and rowBelow mean a non-connector block sits
-                    // in row 8, and also in row 9 of this column. Rows are numbered from the
+                    bool veryBad = false;
+                    bool ultraBad = false;
+                    // veryBad and ultraBad mean a non-connector block sits in row 8, and also in
+                    // row 9 of this column. Rows are numbered from the
                     // bottom, and this is the danger zone near the top.
                     if (grid2[i, 8] != null && !grid2[i, 8].isConnector)
                     {
-                        blockBelow = true;
-                        connectorsInBottomRow = true;
+                        veryBad = true;
+                        forceWarning = true;
                         if (grid2[i, 9] != null && !grid2[i, 9].isConnector)
                         {
-                            rowBelow = true;
-                            connectorsInSecondRow = true;
+                            ultraBad = true;
+                            forceSevereWarning = true;
                         }
                     }
                     for (int j = 0; j < 11; j++)
@@ -183,7 +182,7 @@ namespace LinkPop
                         {
                             // 14 is the sprite index for a connector with no linked neighbour, or
                             // for a plain block.
-                            int num = 14;
+                            int linkTexPosition = 14;
                             if (grid2[i, j].isConnector)
                             {
                                 bool above = false;
@@ -226,103 +225,103 @@ namespace LinkPop
                                 // hide the more specific ones.
                                 if (above && right && below && left)
                                 {
-                                    num = 9;
+                                    linkTexPosition = 9;
                                 }
                                 else if (above && right && below)
                                 {
-                                    num = 6;
+                                    linkTexPosition = 6;
                                 }
                                 else if (below && left && above)
                                 {
-                                    num = 7;
+                                    linkTexPosition = 7;
                                 }
                                 else if (left && right && above)
                                 {
-                                    num = 8;
+                                    linkTexPosition = 8;
                                 }
                                 else if (below && left && right)
                                 {
-                                    num = 15;
+                                    linkTexPosition = 15;
                                 }
                                 else if (above && right)
                                 {
-                                    num = 0;
+                                    linkTexPosition = 0;
                                 }
                                 else if (right && below)
                                 {
-                                    num = 1;
+                                    linkTexPosition = 1;
                                 }
                                 else if (below && left)
                                 {
-                                    num = 2;
+                                    linkTexPosition = 2;
                                 }
                                 else if (left && above)
                                 {
-                                    num = 3;
+                                    linkTexPosition = 3;
                                 }
                                 else if (left && right)
                                 {
-                                    num = 4;
+                                    linkTexPosition = 4;
                                 }
                                 else if (above && below)
                                 {
-                                    num = 5;
+                                    linkTexPosition = 5;
                                 }
                                 else if (above)
                                 {
-                                    num = 10;
+                                    linkTexPosition = 10;
                                 }
                                 else if (right)
                                 {
-                                    num = 11;
+                                    linkTexPosition = 11;
                                 }
                                 else if (below)
                                 {
-                                    num = 12;
+                                    linkTexPosition = 12;
                                 }
                                 else if (left)
                                 {
-                                    num = 13;
+                                    linkTexPosition = 13;
                                 }
                             }
-                            Vector2 vector = default(Vector2);
+                            Vector2 shake = new Vector2();
                             // Blocks in a column that is filled close to the top jitter by up to 2
                             // pixels, or by up to 5 when row 9 is also full, as a visual warning.
-                            // rowBelow overrides blockBelow.
-                            if (blockBelow)
+                            // ultraBad overrides veryBad.
+                            if (veryBad)
                             {
-                                vector = new Vector2((float)(generator.Next(4) - 2), (float)(generator.Next(4) - 2));
+                                shake = new Vector2(generator.Next(4) - 2, generator.Next(4) - 2);
                             }
-                            if (rowBelow)
+                            if (ultraBad)
                             {
-                                vector = new Vector2((float)(generator.Next(10) - 5), (float)(generator.Next(10) - 5));
+                                shake = new Vector2(generator.Next(10) - 5, generator.Next(10) - 5);
                             }
                             // The y position is flipped (11 - j) so row 0 is drawn at the bottom
                             // of the play area.
-                            grid2[i, j].Draw(sBatch, new Rectangle(xPos2 + 45 * i + (int)vector.X, yPos2 + 45 * (11 - j) + (int)vector.Y, 0, 0), num);
+                            grid2[i, j].Draw(sBatch, new Rectangle(xPos2 + 45 * i + (int)shake.X, yPos2 + 45 * (11 - j) + (int)shake.Y, 0, 0), linkTexPosition);
                         }
                     }
                 }
                 // The pad pulses while rumbleTimer is 0 or between 0.35 and 0.6 seconds. The cycle
                 // restarts at 1.2 seconds for the stronger row-9 warning and at 1.7 seconds
                 // otherwise, so the more serious danger pulses faster.
-                if (connectorsInSecondRow && !isLevelComplete && !isGameOver && !pause.show && (rumbleTimer == 0f || (rumbleTimer >= 0.35 && rumbleTimer <= 0.6)))
+                if (forceSevereWarning && !isLevelComplete && !isGameOver && !pause.show && (rumbleTimer == 0f || (rumbleTimer >= 0.35 && rumbleTimer <= 0.6)))
                 {
                     rumble.ShakePad(0.3f, 1f, 1f);
                 }
-                else if (connectorsInBottomRow && !isLevelComplete && !isGameOver && !pause.show && (rumbleTimer == 0f || (rumbleTimer >= 0.35 && rumbleTimer <= 0.6)))
+                else if (forceWarning && !isLevelComplete && !isGameOver && !pause.show && (rumbleTimer == 0f || (rumbleTimer >= 0.35 && rumbleTimer <= 0.6)))
                 {
                     rumble.ShakePad(0.3f, 0.5f, 0.5f);
                 }
-                else if (!connectorsInSecondRow && !connectorsInBottomRow)
+                else if (!forceSevereWarning && !forceWarning)
                 {
                     rumbleTimer = 0f;
                 }
-                if (connectorsInBottomRow || connectorsInSecondRow)
+                if (forceWarning || forceSevereWarning)
                 {
                     rumbleTimer += (float)gameTime.ElapsedGameTime.TotalSeconds;
                 }
-                if (connectorsInSecondRow && rumbleTimer >= 1.2)
+                if (forceSevereWarning && rumbleTimer >= 1.2)
                 {
                     rumbleTimer = 0f;
                 }
@@ -354,8 +353,7 @@ namespace LinkPop
         {
             // A true result means the new line overflowed this grid. Player two loses, and both
             // penalty queues are cleared so nothing more is dealt.
-            bool flag = addnewLine(-1, grid2, xPos2, yPos2);
-            if (flag)
+            if (addnewLine(-1, grid2, xPos2, yPos2))
             {
                 causedGameOver = 2;
                 isGameOver = true;
@@ -382,15 +380,15 @@ namespace LinkPop
 
         internal virtual void updateKeyboard2(GameTime elapsed)
         {
-            KeyboardState state = Keyboard.GetState();
-            GamePadState state2 = GamePad.GetState(general.player2);
+            KeyboardState keyState = Keyboard.GetState();
+            GamePadState padState = GamePad.GetState(general.player2);
             if (isGameOver)
             {
                 return;
             }
             // A disconnected player-two pad forces the pause menu open. Start and Escape are
             // marked as already held so the same press does not close it at once.
-            if (!state2.IsConnected)
+            if (!padState.IsConnected)
             {
                 pause.show = true;
                 pause.lastKeyPressed = Keys.Escape;
@@ -400,18 +398,18 @@ namespace LinkPop
                 lastButtonPressed = Buttons.Start;
             }
             mButtonElapsed += (float)elapsed.ElapsedGameTime.TotalSeconds;
-            float num = 0.2f;
+            float maxHoldTime = 0.2f;
             // The last input is released once its key and button are both up, or once it has been
             // held for more than 0.2 seconds, which allows auto-repeat. Setting the input timer to
             // 10 lets the next press act on this same frame.
-            if ((state.IsKeyUp(lastKeyPressed) && state2.IsButtonUp(lastButtonPressed)) || mButtonHeldElapsed > num)
+            if ((keyState.IsKeyUp(lastKeyPressed) && padState.IsButtonUp(lastButtonPressed)) || mButtonHeldElapsed > maxHoldTime)
             {
                 lastKeyPressed = Keys.None;
                 // BigButton is used as a "no button" value for lastButtonPressed.
                 lastButtonPressed = Buttons.BigButton;
                 mButtonElapsed = 10f;
             }
-            if (state.IsKeyDown(lastKeyPressed) || state2.IsButtonDown(lastButtonPressed))
+            if (keyState.IsKeyDown(lastKeyPressed) || padState.IsButtonDown(lastButtonPressed))
             {
                 mButtonHeldElapsed += (float)elapsed.ElapsedGameTime.TotalSeconds;
             }
@@ -424,7 +422,7 @@ namespace LinkPop
             if (mButtonElapsed > 0.25)
             {
                 mButtonElapsed = 0f;
-                if (state.IsKeyDown(Keys.F1) || state2.IsButtonDown(Buttons.Start))
+                if (keyState.IsKeyDown(Keys.F1) || padState.IsButtonDown(Buttons.Start))
                 {
                     pause.show = true;
                     pause.lastKeyPressed = Keys.Escape;
@@ -435,73 +433,73 @@ namespace LinkPop
                 }
                 // Up and down are blocked while A is held. The stick test for up uses Y <=
                 // -yDeadZone, the reverse of its sign in XNA.
-                if ((state.IsKeyDown(Keys.Up) || state2.IsButtonDown(Buttons.DPadUp) || state2.ThumbSticks.Left.Y <= -yDeadZone) && lastKeyPressed != Keys.Up && lastButtonPressed != Buttons.DPadUp && lastButtonPressed != Buttons.LeftThumbstickUp && !state2.IsButtonDown(Buttons.A))
+                if ((keyState.IsKeyDown(Keys.Up) || padState.IsButtonDown(Buttons.DPadUp) || padState.ThumbSticks.Left.Y <= -yDeadZone) && lastKeyPressed != Keys.Up && lastButtonPressed != Buttons.DPadUp && lastButtonPressed != Buttons.LeftThumbstickUp && !padState.IsButtonDown(Buttons.A))
                 {
                     lastKeyPressed = Keys.Up;
-                    if (state2.IsButtonDown(Buttons.DPadUp))
+                    if (padState.IsButtonDown(Buttons.DPadUp))
                     {
                         lastButtonPressed = Buttons.DPadUp;
                     }
-                    if (state2.ThumbSticks.Left.Y <= -yDeadZone)
+                    if (padState.ThumbSticks.Left.Y <= -yDeadZone)
                     {
                         lastButtonPressed = Buttons.LeftThumbstickUp;
                     }
                 }
-                if ((state.IsKeyDown(Keys.Down) || state2.IsButtonDown(Buttons.DPadDown) || state2.ThumbSticks.Left.Y >= yDeadZone) && lastKeyPressed != Keys.Down && lastButtonPressed != Buttons.DPadDown && lastButtonPressed != Buttons.LeftThumbstickDown && !state2.IsButtonDown(Buttons.A))
+                if ((keyState.IsKeyDown(Keys.Down) || padState.IsButtonDown(Buttons.DPadDown) || padState.ThumbSticks.Left.Y >= yDeadZone) && lastKeyPressed != Keys.Down && lastButtonPressed != Buttons.DPadDown && lastButtonPressed != Buttons.LeftThumbstickDown && !padState.IsButtonDown(Buttons.A))
                 {
                     lastKeyPressed = Keys.Down;
-                    if (state2.IsButtonDown(Buttons.DPadDown))
+                    if (padState.IsButtonDown(Buttons.DPadDown))
                     {
                         lastButtonPressed = Buttons.DPadDown;
                     }
-                    if (state2.ThumbSticks.Left.Y >= yDeadZone)
+                    if (padState.ThumbSticks.Left.Y >= yDeadZone)
                     {
                         lastButtonPressed = Buttons.LeftThumbstickDown;
                     }
                 }
                 // Player two moves right with P and left with O on the keyboard. The column stays
                 // clamped to 0 to 8.
-                if ((state.IsKeyDown(Keys.P) || state2.IsButtonDown(Buttons.DPadRight) || state2.ThumbSticks.Left.X >= xDeadZone || state2.IsButtonDown(Buttons.RightShoulder)) && lastKeyPressed != Keys.P && lastButtonPressed != Buttons.DPadRight && lastButtonPressed != Buttons.LeftThumbstickRight && lastButtonPressed != Buttons.RightShoulder)
+                if ((keyState.IsKeyDown(Keys.P) || padState.IsButtonDown(Buttons.DPadRight) || padState.ThumbSticks.Left.X >= xDeadZone || padState.IsButtonDown(Buttons.RightShoulder)) && lastKeyPressed != Keys.P && lastButtonPressed != Buttons.DPadRight && lastButtonPressed != Buttons.LeftThumbstickRight && lastButtonPressed != Buttons.RightShoulder)
                 {
                     if (playerPosition2 < 8 && !isGameOver)
                     {
                         playerPosition2++;
                     }
                     lastKeyPressed = Keys.P;
-                    if (state2.IsButtonDown(Buttons.DPadRight))
+                    if (padState.IsButtonDown(Buttons.DPadRight))
                     {
                         lastButtonPressed = Buttons.DPadRight;
                     }
-                    if (state2.ThumbSticks.Left.X >= xDeadZone)
+                    if (padState.ThumbSticks.Left.X >= xDeadZone)
                     {
                         lastButtonPressed = Buttons.LeftThumbstickRight;
                     }
-                    if (state2.IsButtonDown(Buttons.RightShoulder))
+                    if (padState.IsButtonDown(Buttons.RightShoulder))
                     {
                         lastButtonPressed = Buttons.RightShoulder;
                     }
                 }
-                if ((state.IsKeyDown(Keys.O) || state2.IsButtonDown(Buttons.DPadLeft) || state2.ThumbSticks.Left.X <= -xDeadZone || state2.IsButtonDown(Buttons.LeftShoulder)) && lastKeyPressed != Keys.O && lastButtonPressed != Buttons.DPadLeft && lastButtonPressed != Buttons.LeftThumbstickLeft && lastButtonPressed != Buttons.LeftShoulder)
+                if ((keyState.IsKeyDown(Keys.O) || padState.IsButtonDown(Buttons.DPadLeft) || padState.ThumbSticks.Left.X <= -xDeadZone || padState.IsButtonDown(Buttons.LeftShoulder)) && lastKeyPressed != Keys.O && lastButtonPressed != Buttons.DPadLeft && lastButtonPressed != Buttons.LeftThumbstickLeft && lastButtonPressed != Buttons.LeftShoulder)
                 {
                     if (playerPosition2 > 0 && !isGameOver)
                     {
                         playerPosition2--;
                     }
                     lastKeyPressed = Keys.O;
-                    if (state2.IsButtonDown(Buttons.DPadLeft))
+                    if (padState.IsButtonDown(Buttons.DPadLeft))
                     {
                         lastButtonPressed = Buttons.DPadLeft;
                     }
-                    if (state2.ThumbSticks.Left.X <= -xDeadZone)
+                    if (padState.ThumbSticks.Left.X <= -xDeadZone)
                     {
                         lastButtonPressed = Buttons.LeftThumbstickLeft;
                     }
-                    if (state2.IsButtonDown(Buttons.LeftShoulder))
+                    if (padState.IsButtonDown(Buttons.LeftShoulder))
                     {
                         lastButtonPressed = Buttons.LeftShoulder;
                     }
                 }
-                if ((state.IsKeyDown(Keys.A) || state2.IsButtonDown(Buttons.A)) && lastKeyPressed != Keys.A && lastButtonPressed != Buttons.A)
+                if ((keyState.IsKeyDown(Keys.A) || padState.IsButtonDown(Buttons.A)) && lastKeyPressed != Keys.A && lastButtonPressed != Buttons.A)
                 {
                     if (!isLevelComplete && !isGameOver && !isLevelStart)
                     {
@@ -517,7 +515,7 @@ namespace LinkPop
                     lastKeyPressed = Keys.A;
                     lastButtonPressed = Buttons.A;
                 }
-                if ((state.IsKeyDown(Keys.S) || state2.IsButtonDown(Buttons.B)) && lastKeyPressed != Keys.S && lastButtonPressed != Buttons.B)
+                if ((keyState.IsKeyDown(Keys.S) || padState.IsButtonDown(Buttons.B)) && lastKeyPressed != Keys.S && lastButtonPressed != Buttons.B)
                 {
                     if (!isLevelComplete && !waitingToDrop && !isLevelStart)
                     {
@@ -526,7 +524,7 @@ namespace LinkPop
                     lastKeyPressed = Keys.S;
                     lastButtonPressed = Buttons.B;
                 }
-                if ((state.IsKeyDown(Keys.D) || state2.IsButtonDown(Buttons.X)) && lastKeyPressed != Keys.D && lastButtonPressed != Buttons.X)
+                if ((keyState.IsKeyDown(Keys.D) || padState.IsButtonDown(Buttons.X)) && lastKeyPressed != Keys.D && lastButtonPressed != Buttons.X)
                 {
                     // X or D lets the player push up a line by hand. This can end the game through
                     // addnewLine2.
@@ -549,7 +547,6 @@ namespace LinkPop
         {
             // Music and background each draw their own random index from 1 to 6, so they are
             // chosen independently.
-            int num = generator.Next(1, 7);
             sound.stopCue(5);
             sound.newCue(5, "LinkPop" + generator.Next(1, 7));
             background = globalLoader.Load<Texture2D>("puzzleLinkBG" + generator.Next(1, 7));
@@ -570,9 +567,9 @@ namespace LinkPop
             {
                 if (punishments2.Count > 0)
                 {
-                    int num = punishments2[0];
+                    int number = punishments2[0];
                     punishments2.RemoveAt(0);
-                    if (num == 3)
+                    if (number == 3)
                     {
                         for (int i = 0; i < 9; i++)
                         {
@@ -587,32 +584,32 @@ namespace LinkPop
                         }
                         return;
                     }
-                    if (num == 2)
+                    if (number == 2)
                     {
-                        int num2 = generator.Next(0, 5);
-                        for (int k = num2; k < num2 + 4; k++)
+                        int randomDown = generator.Next(0, 5);
+                        for (int i = randomDown; i < randomDown + 4; i++)
                         {
-                            for (int l = 0; l < 10; l++)
+                            for (int j = 0; j < 10; j++)
                             {
-                                if (grid2[k, l] == null)
+                                if (grid2[i, j] == null)
                                 {
-                                    addNewBlock(k, l, grid2, 0f);
+                                    addNewBlock(i, j, grid2, 0f);
                                     break;
                                 }
                             }
                         }
                         return;
                     }
-                    if (num == 1)
+                    if (number == 1)
                     {
-                        int num3 = generator.Next(0, 7);
-                        for (int m = num3; m < num3 + 2; m++)
+                        int randomDown = generator.Next(0, 7);
+                        for (int i = randomDown; i < randomDown + 2; i++)
                         {
-                            for (int n = 0; n < 10; n++)
+                            for (int j = 0; j < 10; j++)
                             {
-                                if (grid2[m, n] == null)
+                                if (grid2[i, j] == null)
                                 {
-                                    addNewBlock(m, n, grid2, 0f);
+                                    addNewBlock(i, j, grid2, 0f);
                                     break;
                                 }
                             }
