@@ -47,7 +47,7 @@ namespace LinkPop
             stage = ((linesServed % 120) / 20) + 1;
             level = (linesServed / 120) + 1;
 
-            blockAddAt = (float)(10 - level + (2.0 - ((double)stage * 0.3)));
+            blockAddAt = (float)(10 - level + (2.0 - stage * 0.3));
 
             if (origStage != stage || origLevel != level)
                 loadStageMedia();

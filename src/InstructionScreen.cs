@@ -108,7 +108,6 @@ namespace LinkPop
         public InstructionScreen(Microsoft.Xna.Framework.Game game, Sound soundPlayer)
         {
             ContentManager Content = new ContentManager(game.Services);
-            GraphicsDevice Device = game.GraphicsDevice;
             Content.RootDirectory = "Content";
 
             fadedBG = Content.Load<Texture2D>("fadedBG");
@@ -222,7 +221,7 @@ namespace LinkPop
             string allText = "";
             for (int i = 0; i < menuItems.Count; i++)
             {
-                allText += (menuItems[i]).ToString().Replace('_', ' ');
+                allText += menuItems[i].Replace('_', ' ');
                 allText += "\n";
             }
 

@@ -47,7 +47,7 @@ namespace LinkPop
         int maxMovement = 75;
         float selectedXposition; float selectedYposition;
         int i = 0;
-        int j = Convert.ToInt32(75);
+        int j = 75;
 
         public Game1.Mode startMode;
 
@@ -55,7 +55,6 @@ namespace LinkPop
         public InstructionSelect(Microsoft.Xna.Framework.Game game, Sound soundPlayer)
         {
             ContentManager Content = new ContentManager(game.Services);
-            GraphicsDevice Device = game.GraphicsDevice;
             Content.RootDirectory = "Content";
             // Load menu graphics
             pointer = Content.Load<Texture2D>("point");
@@ -140,7 +139,7 @@ namespace LinkPop
             string allText = "";
             for (int i = 0; i < menuItems.Count; i++)
             {
-                allText += (menuItems[i]).ToString().Replace('_', ' ');
+                allText += menuItems[i].Replace('_', ' ');
                 allText += "\n";
             }
 
@@ -164,7 +163,7 @@ namespace LinkPop
             spriteBatch.Draw(menuGraphics[selectedItem], selectedLocation, Color.White);
 
             Vector2 PointOrigin = new Vector2(0, pointer.Height / 4);
-            Rectangle PointDest = new Rectangle((int)(FontPos.X + Font1.MeasureString(menuItems[selectedItem].ToString()).X) - 50, 
+            Rectangle PointDest = new Rectangle((int)(FontPos.X + Font1.MeasureString(menuItems[selectedItem]).X) - 50, 
                 (int)(FontPos.Y - Font1.MeasureString(allText).Y / 2 + (selectedItem) * Font1.LineSpacing - 10), pointer.Width, pointer.Height);
 
             spriteBatch.Draw(tutorialButton, new Rectangle(700, 200, tutorialButton.Width, tutorialButton.Height), Color.White);

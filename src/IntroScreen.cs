@@ -22,7 +22,6 @@ namespace LinkPop
         public IntroScreen(Game game)
         {
             ContentManager theLoader = new ContentManager(game.Services);
-            GraphicsDevice theDevice = game.GraphicsDevice;
 
             theLoader.RootDirectory = "Content";
 

@@ -218,7 +218,7 @@ namespace LinkPop
 
             // if its a number block draw the dice
             if(isNumBlock == true && currentState != blockState.removed)
-                sBatch.Draw(dice, new Vector2(position.X, position.Y), new Rectangle?(new Rectangle(0, (num-1) * 45, dice.Width, dice.Width)), Color.White, 0, origin, scale, SpriteEffects.None, 1);
+                sBatch.Draw(dice, new Vector2(position.X, position.Y), new Rectangle(0, (num-1) * 45, dice.Width, dice.Width), Color.White, 0, origin, scale, SpriteEffects.None, 1);
            
         }
 

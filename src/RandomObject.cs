@@ -137,9 +137,8 @@ namespace LinkPop
         internal void Draw(SpriteBatch sBatch, float elapsed)
         {
             Vector2 origin = new Vector2(texture.Width / 2, texture.Height / 2);
-            Vector2 place = new Vector2(position.X, position.Y);
 
-            sBatch.Draw(texture, place, null, getCol(objCol), angle, origin, scale, SpriteEffects.None, 0f);
+            sBatch.Draw(texture, position, null, getCol(objCol), angle, origin, scale, SpriteEffects.None, 0f);
         }
 
         internal Color getCol(Color col)
@@ -201,7 +200,7 @@ namespace LinkPop
             else
                 generator = new Random();
 
-            velocity = new Vector2(generator.Next(-+20, 20), generator.Next(-18, 1));
+            velocity = new Vector2(generator.Next(-20, 20), generator.Next(-18, 1));
             rotationSpeed = (float)generator.NextDouble() / 5; //default spin
             friction = 0f;
 
