@@ -53,7 +53,6 @@ namespace LinkPop {
 
         public Start(Game game, Sound musicPlayer) {
             ContentManager content = new ContentManager(game.Services);
-            GraphicsDevice graphicsDevice = game.GraphicsDevice;
 
             content.RootDirectory = "Content";
             pointer = content.Load<Texture2D>("point");
@@ -210,20 +209,18 @@ namespace LinkPop {
             // 1280×720 only if the image is that size.
             spriteBatch.Draw(background, new Rectangle(0, 0, background.Width, background.Height), Color.White);
 
-            String message = print;
             // Layout assumes a fixed 1280-wide screen. Centring here uses integer division, so odd
             // widths round down by half a pixel.
             spriteBatch.Draw(logo, new Rectangle(1280 / 2 - logo.Width / 2, (int)logoPosition, logo.Width, logo.Height), Color.White);
             spriteBatch.Draw(presstostart, new Rectangle(1280 / 2 - presstostart.Width / 2, 500, presstostart.Width, presstostart.Height), Color.White);
             // The origin is half the measured text size, so FontPos marks the centre of the
             // string. With the default empty message, nothing shows.
-            Vector2 fontOrigin = Font1.MeasureString(message) / 2;
-            fontOrigin.Y = fontOrigin.Y - 0;
+            Vector2 fontOrigin = Font1.MeasureString(print) / 2;
             // The text is drawn twice, first offset by 3 px in black as a drop shadow, then in
             // white on top.
             Vector2 fontPosS = new Vector2(FontPos.X + 3, FontPos.Y + 3);
-            spriteBatch.DrawString(Font1, message, fontPosS, Color.Black, 0, fontOrigin, 1.0f, SpriteEffects.None, 0.5f);
-            spriteBatch.DrawString(Font1, message, FontPos, Color.White, 0, fontOrigin, 1.0f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(Font1, print, fontPosS, Color.Black, 0, fontOrigin, 1.0f, SpriteEffects.None, 0.5f);
+            spriteBatch.DrawString(Font1, print, FontPos, Color.White, 0, fontOrigin, 1.0f, SpriteEffects.None, 0.5f);
 
             // Alpha 60 of 255, about 24%, lays the paper texture faintly over everything drawn so
             // far.
