@@ -176,14 +176,12 @@ namespace LinkPop
                 // Draw correct at index 0.
                 sortByScoreDESC(scoreList);
             }
-            catch (InvalidOperationException e)
+            catch (InvalidOperationException)
             {
-                string message = e.Message;
                 retryPreLoad = true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string message = e.Message;
                 retryPreLoad = true;
             }
             finally
@@ -348,14 +346,14 @@ namespace LinkPop
             }
             // The origin is half the text size, offset by 50 and 40, so the block sits left of and
             // above FontPos rather than centred on it.
-            Vector2 size = new Vector2(Font1.MeasureString(scoreDraw).X / 2 - 50, Font1.MeasureString(scoreDraw).Y / 2 - 40);
-            spriteBatch.DrawString(Font1, scoreDraw, FontPos, Color.Black, 0,size, 1f, SpriteEffects.None, 0.5f);
+            Vector2 origin = new Vector2(Font1.MeasureString(scoreDraw).X / 2 - 50, Font1.MeasureString(scoreDraw).Y / 2 - 40);
+            spriteBatch.DrawString(Font1, scoreDraw, FontPos, Color.Black, 0, origin, 1f, SpriteEffects.None, 0.5f);
 
             // Example: Stage_Attack becomes "Stage ".
             string title = currentMode.ToString().Replace('_', ' ');
             title = title.Replace("Attack", "");
-            Vector2 titleSize = new Vector2(Font1.MeasureString(title).X / 2, Font1.MeasureString(title).Y / 2);
-            spriteBatch.DrawString(Font1, title, new Vector2(690, 210), Color.Black, 0, titleSize, 1, SpriteEffects.None, .5f);
+            Vector2 titleOrigin = new Vector2(Font1.MeasureString(title).X / 2, Font1.MeasureString(title).Y / 2);
+            spriteBatch.DrawString(Font1, title, new Vector2(690, 210), Color.Black, 0, titleOrigin, 1, SpriteEffects.None, .5f);
 
             // Each bumper is centred on x = 205 and x = 1060.
             spriteBatch.Draw(bumperLeft, new Vector2(205-bumperLeft.Width/2, 150), Color.White);
@@ -465,7 +463,7 @@ namespace LinkPop
                             lastButtonPressed = Buttons.LeftShoulder;
                         // Switching tables resets the scroll so the new table starts at its top.
                         posInTable = 0;
-                        clycleLeft();
+                        cycleLeft();
                     }
                 }
                 if (keyState.IsKeyDown(Keys.Right) || gamePad.IsButtonDown(Buttons.DPadRight) || gamePad.ThumbSticks.Left.X >= xDeadZone || gamePad.IsButtonDown(Buttons.RightShoulder))
@@ -490,7 +488,7 @@ namespace LinkPop
         /// Goes through the tables in the reverse of cycleRight's order: Stage, Endless, Dice,
         /// Bomb, Line, Stage.
         /// </summary>
-        private void clycleLeft()
+        private void cycleLeft()
         {
             if (currentMode == Game1.Mode.Stage_Attack)
                 currentMode = Game1.Mode.Endless;
@@ -634,10 +632,8 @@ namespace LinkPop
         }
         public void SerializeScores(Game1.Mode mode)
         {
-            bool isCalled = false;
-            if (!Guide.IsVisible && !isCalled)
+            if (!Guide.IsVisible)
             {
-                isCalled = true;
               try
                 {
                     if (general.generalDevice == null || !general.generalDevice.IsConnected)
