@@ -72,7 +72,6 @@ namespace LinkPop
         public Menu(Game game, Sound musicPlayer)
         {
             ContentManager contentManager = new ContentManager(game.Services);
-            GraphicsDevice graphicsDevice = game.GraphicsDevice;
             contentManager.RootDirectory = "Content";
 
             pointer = contentManager.Load<Texture2D>("point");
@@ -94,11 +93,6 @@ namespace LinkPop
             buttonGlow = contentManager.Load<Texture2D>("buttonGlow");
 
             menuMusic = musicPlayer;
-            int num1 = 3;
-            int num2 = 4;
-
-            // Declares random variables numbers 
-            num1 = rand.Next(3, 9); do {num2 = rand.Next(3, 9);} while (num2 == num1);
 
             Font1 = contentManager.Load<SpriteFont>("h1");
             FontPos = new Vector2(300, 440);
@@ -187,9 +181,9 @@ namespace LinkPop
             Game1.Mode returned = Game1.Mode.Main_Menu;
             if (allowControl)
             {
-                Nullable<Game1.Mode> nn = updateKeyboard(elapsed);
-                if (nn != null)
-                    returned = nn.Value;
+                Nullable<Game1.Mode> chosenMode = updateKeyboard(elapsed);
+                if (chosenMode != null)
+                    returned = chosenMode.Value;
             }
             menuMusic.playCue(0);
             menuMusic.Update(elapsed);
@@ -236,13 +230,13 @@ namespace LinkPop
                 
                 // Positions the second notice line 100 pixels right of and 110 pixels below the
                 // "LOADING" text, drawn at 0.6 scale.
-                Vector2 FontPos2 = new Vector2(FontPos.X + 100, FontPos.Y + 110);
-                FontPos1up = new Vector2(FontPos2.X + 3, FontPos2.Y + 3);
+                Vector2 noticePos = new Vector2(FontPos.X + 100, FontPos.Y + 110);
+                FontPos1up = new Vector2(noticePos.X + 3, noticePos.Y + 3);
 
                 spriteBatch.DrawString(Font1, output1up, FontPos1up, Color.Black, 0,
                     FontOrigin, .6f, SpriteEffects.None, .5f);
 
-                spriteBatch.DrawString(Font1, output1up, FontPos2, Color.White, 0,
+                spriteBatch.DrawString(Font1, output1up, noticePos, Color.White, 0,
                     FontOrigin, .6f, SpriteEffects.None, .5f);
             }
             else
@@ -360,12 +354,12 @@ namespace LinkPop
             mButtonElapsed += elapsed;
             // Clears the remembered press once that key and button are both released, so the same
             // direction can register again. It also clears after the press is held for more than
-            // 1.7 seconds, which makes a held input auto-repeat. (Keys)0 and BigButton stand for
+            // 1.7 seconds, which makes a held input auto-repeat. Keys.None and BigButton stand for
             // "nothing pressed" because no menu check compares against them.
             if ((keyboard.IsKeyUp(lastKeyPressed) && aState.IsButtonUp(lastButtonPressed))
                 || mButtonHeldElapsed > 1.7f)
             {
-                lastKeyPressed = (Keys)0;
+                lastKeyPressed = Keys.None;
                 lastButtonPressed = Buttons.BigButton;
             }
 
@@ -446,7 +440,7 @@ namespace LinkPop
                     pointerCol = new Color((byte)rand.Next(255), (byte)rand.Next(255), (byte)rand.Next(255));
                 }
                 if ((keyboard.IsKeyDown(Keys.Left) || aState.IsButtonDown(Buttons.DPadLeft) ||
-                    aState.ThumbSticks.Left.X <= -yDeadZone) && lastKeyPressed != Keys.Left &&
+                    aState.ThumbSticks.Left.X <= -xDeadZone) && lastKeyPressed != Keys.Left &&
                     lastButtonPressed != Buttons.DPadLeft && lastButtonPressed != Buttons.LeftStick)
                 {
                     selectedcolumn--;
@@ -463,7 +457,7 @@ namespace LinkPop
                         if (selectedcolumn < 0)
                             selectedcolumn = menuitemcolumns - 1;
                     }
-                    if (aState.ThumbSticks.Left.X <= -yDeadZone)
+                    if (aState.ThumbSticks.Left.X <= -xDeadZone)
                         lastButtonPressed = Buttons.LeftThumbstickLeft;
                     else
                         lastButtonPressed = Buttons.DPadLeft;
@@ -471,7 +465,7 @@ namespace LinkPop
 
                 }
                 if ((keyboard.IsKeyDown(Keys.Right) || aState.IsButtonDown(Buttons.DPadRight) ||
-                    aState.ThumbSticks.Left.X >= yDeadZone) && lastKeyPressed != Keys.Right &&
+                    aState.ThumbSticks.Left.X >= xDeadZone) && lastKeyPressed != Keys.Right &&
                     lastButtonPressed != Buttons.DPadRight && lastButtonPressed != Buttons.LeftStick)
                 {
                     selectedcolumn++;
@@ -491,7 +485,7 @@ namespace LinkPop
                             selectedcolumn = 0;
                     }
 
-                    if (aState.ThumbSticks.Left.X >= yDeadZone)
+                    if (aState.ThumbSticks.Left.X >= xDeadZone)
                         lastButtonPressed = Buttons.LeftThumbstickRight;
                     else
                         lastButtonPressed = Buttons.DPadRight;
