@@ -79,10 +79,6 @@ namespace LinkPop
 
         // dead zone for the joystick for scrolling left and right        
         float xDeadZone = 0.5f;
-        /// <summary>
-        /// Left/right navigation tests the left stick's X axis against yDeadZone: a deflection of
-        /// 0.5 or more either way counts as a press.
-        /// </summary>
         float yDeadZone = 0.5f;
 
         // moving values ofr the joysticks
@@ -112,7 +108,7 @@ namespace LinkPop
             pointer = theLoader.Load<Texture2D>("puzzleBlockPlayer");
             Font1 = theLoader.Load<SpriteFont>("h1");
 
-            setUpLoactionsForThings();
+            setUpLocationsForThings();
         }
 
         // constructor for pause menu WITH overlay image to draw behind the words
@@ -124,11 +120,11 @@ namespace LinkPop
 
             Font1 = theLoader.Load<SpriteFont>("pauseText");
 
-            setUpLoactionsForThings();
+            setUpLocationsForThings();
 
         }
 
-        private void setUpLoactionsForThings()
+        private void setUpLocationsForThings()
         {
             generator = new Random();
             menuAction = new List<action>();
@@ -282,8 +278,8 @@ namespace LinkPop
         public action Update(float elapsed)
         {
             i++; j++;
-            selectedXposition = (float)(Math.Sin(MathHelper.TwoPi * j / 200) * ((float)maxMovement / MathHelper.TwoPi)) + (float)maxMovement;
-            selectedYposition = (float)(Math.Sin(MathHelper.TwoPi * i / 150) * ((float)maxMovement / MathHelper.TwoPi)) + (float)maxMovement;
+            selectedXposition = (float)(Math.Sin(MathHelper.TwoPi * j / 200) * (maxMovement / MathHelper.TwoPi)) + maxMovement;
+            selectedYposition = (float)(Math.Sin(MathHelper.TwoPi * i / 150) * (maxMovement / MathHelper.TwoPi)) + maxMovement;
 
 
 
@@ -329,7 +325,7 @@ namespace LinkPop
                 mButtonElapsed = 0.0f;
 
                 // Navigate between menu items
-                if (keyboard.IsKeyDown(Keys.Left) || gstate.IsButtonDown(Buttons.DPadLeft) || gstate.ThumbSticks.Left.X <= -yDeadZone)
+                if (keyboard.IsKeyDown(Keys.Left) || gstate.IsButtonDown(Buttons.DPadLeft) || gstate.ThumbSticks.Left.X <= -xDeadZone)
                 {
                     // Ignored while the same direction is still latched, so holding Left moves one
                     // item until release or the 1.7 hold repeat.
@@ -345,7 +341,7 @@ namespace LinkPop
 
                         // Latching LeftThumbstickLeft rather than DPadLeft lets the release check
                         // see the stick return to centre.
-                        if (gstate.ThumbSticks.Left.X <= -yDeadZone)
+                        if (gstate.ThumbSticks.Left.X <= -xDeadZone)
                         {
                             lastButtonPressed = Buttons.LeftThumbstickLeft;
                         }
@@ -356,7 +352,7 @@ namespace LinkPop
                     }
                 }
 
-                if (keyboard.IsKeyDown(Keys.Right) || gstate.IsButtonDown(Buttons.DPadRight) || gstate.ThumbSticks.Left.X >= yDeadZone)
+                if (keyboard.IsKeyDown(Keys.Right) || gstate.IsButtonDown(Buttons.DPadRight) || gstate.ThumbSticks.Left.X >= xDeadZone)
                 {
                     if (lastKeyPressed != Keys.Right && lastButtonPressed != Buttons.DPadRight && lastButtonPressed != Buttons.LeftStick)
                     {
@@ -366,7 +362,7 @@ namespace LinkPop
                         else selectedItem = 0;
                         lastKeyPressed = Keys.Right;
 
-                        if (gstate.ThumbSticks.Left.X >= yDeadZone)
+                        if (gstate.ThumbSticks.Left.X >= xDeadZone)
                         {
                             lastButtonPressed = Buttons.LeftThumbstickRight;
                         }
@@ -388,7 +384,7 @@ namespace LinkPop
                         {
                             showInstructions = false;
                         }
-                        else selectedAction = (action)menuAction[selectedItem];
+                        else selectedAction = menuAction[selectedItem];
 
                         lastKeyPressed = Keys.Z;
                         lastButtonPressed = Buttons.A;
@@ -456,16 +452,16 @@ namespace LinkPop
         private int getNoMenuItems()
         {
             // Counts only non-None entries; navigation wraps at this bound.
-            int x = 0;
+            int count = 0;
             foreach (action a in menuAction)
             {
                 if (a != action.None)
                 {
-                    x++;
+                    count++;
                 }
             }
 
-            return x;
+            return count;
         }
 
         internal void removeAll()
