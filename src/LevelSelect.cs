@@ -57,7 +57,6 @@ namespace LinkPop
         public LevelSelect(Game game, Sound soundPlayer)
         {
             ContentManager content = new ContentManager(game.Services);
-            GraphicsDevice device = game.GraphicsDevice;
             content.RootDirectory = "Content";
             pointer = content.Load<Texture2D>("point");
             background = content.Load<Texture2D>("intro");
@@ -165,8 +164,8 @@ namespace LinkPop
             // modeGraphic is assigned only in setStartMode, so a mode must be set before Draw is
             // called.
             spriteBatch.Draw(modeGraphic, new Rectangle(700, 150, modeGraphic.Width, modeGraphic.Height), Color.White);
-            int ydelta = 60;
-            int xdelta = 70;
+            int deltaX = 60;
+            int deltaY = 70;
             Rectangle destination;
             Color col;
 
@@ -174,7 +173,7 @@ namespace LinkPop
             // index steps 60 px right and 70 px down, so index 2 lands at (420, 240).
             for (int i = 5; i >= 0; i--)
             {
-                destination = new Rectangle(300 + i * ydelta, 100 + i * xdelta, menuGraphics[i].Width, menuGraphics[i].Height);
+                destination = new Rectangle(300 + i * deltaX, 100 + i * deltaY, menuGraphics[i].Width, menuGraphics[i].Height);
                 col = Color.DarkGray;
                 // Locked levels are drawn darker. While the unlocked count is -1 every thumbnail
                 // counts as locked.
@@ -191,7 +190,7 @@ namespace LinkPop
 
 
             }
-            destination = new Rectangle(300 + selectedItem * ydelta, 100 + selectedItem * xdelta, menuGraphics[selectedItem].Width, menuGraphics[selectedItem].Height);
+            destination = new Rectangle(300 + selectedItem * deltaX, 100 + selectedItem * deltaY, menuGraphics[selectedItem].Width, menuGraphics[selectedItem].Height);
             destination.X += (int)selectedXposition - maxMovement;
             destination.Y += (int)selectedYposition - maxMovement;
             spriteBatch.Draw(menuGraphics[selectedItem], destination, Color.White);
@@ -310,9 +309,9 @@ namespace LinkPop
                         lastButtonPressed = Buttons.A;
                         // The selection returns to 0 before the confirmed index is returned, so
                         // the next visit starts at the top.
-                        int temp = selectedItem;
+                        int chosenItem = selectedItem;
                         selectedItem = 0;
-                        return temp;
+                        return chosenItem;
                     }
 
                 }
