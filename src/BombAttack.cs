@@ -92,7 +92,7 @@ namespace LinkPop
 
             // Four stages make a level. Reaching a new highest level unlocks it and flags the
             // settings for saving.
-            if (stage > 4)
+            if (stage > stagesInALevel)
             {
                 stage = 1;
                 level++;

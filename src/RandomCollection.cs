@@ -31,17 +31,17 @@ namespace LinkPop
 
             for (int i = 0; i < noOfObjects; i++)
             {
-                RandomObject fuge = new RandomObject(theDevice, theLoader, textureName, col);
+                RandomObject randomObject = new RandomObject(theDevice, theLoader, textureName, col);
 
                 // Mode 2 makes stars with a wider spread and random scale. Any other mode uses the
                 // plain burst values.
                 if (mode == 2)
-                    fuge.setStarValues(generator.Next());
+                    randomObject.setStarValues(generator.Next());
                 else
-                    fuge.setRandomValues(generator.Next());
+                    randomObject.setRandomValues(generator.Next());
 
-                fuge.startPoint = startPos;
-                objList.Add(fuge);
+                randomObject.startPoint = startPos;
+                objList.Add(randomObject);
             }
 
             screenSize.X = 1280;
@@ -66,10 +66,10 @@ namespace LinkPop
 
         public void Draw(SpriteBatch sBatch, float elapsed)
         {
-            foreach (RandomObject aFug in objList)
+            foreach (RandomObject randomObject in objList)
             {
-                if (aFug != null)
-                    aFug.Draw(sBatch, elapsed);
+                if (randomObject != null)
+                    randomObject.Draw(sBatch, elapsed);
             }
         }
 
