@@ -339,9 +339,9 @@ namespace LinkPop
                 {
                     // Only day and month are shown. The seeded entries use year 1, so they show as
                     // 1/1.
-                    string day = drawList[i].time.Day + "/" + drawList[i].time.Month;
+                    string date = drawList[i].time.Day + "/" + drawList[i].time.Month;
                     if (drawList[i] != null)
-                        scoreDraw += drawList[i].tag + " - " + day + " - " + drawList[i].score + "\n";
+                        scoreDraw += drawList[i].tag + " - " + date + " - " + drawList[i].score + "\n";
                 }
             }
             // The origin is half the text size, offset by 50 and 40, so the block sits left of and
@@ -532,7 +532,7 @@ namespace LinkPop
         /// </summary>
         public void loadHighScores(List<Score> scorelist, string fileLocation)
         {
-            List<List<Score>> scores = null;
+            List<List<Score>> tables = null;
             FileStream fs = null;
             Setting loadSet = null;
             try
@@ -546,7 +546,7 @@ namespace LinkPop
                     using (fs = File.Open(filePath, FileMode.Open, FileAccess.Read))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(List<List<Score>>));
-                        scores = (List<List<Score>>)serializer.Deserialize(fs);
+                        tables = (List<List<Score>>)serializer.Deserialize(fs);
                     }
                     filePath = Path.Combine(container.Path, "settings");
                     using (fs = File.Open(filePath, FileMode.Open, FileAccess.Read))
@@ -571,13 +571,13 @@ namespace LinkPop
                     fs.Close();
             }
             // When reading failed the tables are left as they were; madLoadingError reports it.
-            if (scores == null)
+            if (tables == null)
                 return;
-            this.scores = scores[0];
-            linescores = scores[1];
-            bombscores = scores[2];
-            dicescores = scores[3];
-            endlessscores = scores[4];
+            scores = tables[0];
+            linescores = tables[1];
+            bombscores = tables[2];
+            dicescores = tables[3];
+            endlessscores = tables[4];
             this.setting = loadSet;
 
         }
