@@ -243,7 +243,6 @@ namespace LinkPop
             {
                 spriteBatch.Draw(logolong, new Rectangle(640 - logolong.Width / 2, 20, logolong.Width, logolong.Height), Color.White);
 
-                String output1up = "";
 
                 Texture2D texture = stageButton;
                 // Top two rows are drawn at x = 320, 640 and 960, at y = 266 and 482, each centred

@@ -368,17 +368,17 @@ namespace LinkPop {
         /// Returns the first held button in the order A, B, X, Y, Start, with A as the fallback. It
         /// matches the buttons accepted in updateKeyboard, so a keyboard Z press reports A.
         /// </summary>
-        private Buttons lastPressed(GamePadState aGamePad1)
+        private Buttons lastPressed(GamePadState aGamePad)
         {
-            if (aGamePad1.IsButtonDown(Buttons.A))
+            if (aGamePad.IsButtonDown(Buttons.A))
                 return Buttons.A;
-            else if (aGamePad1.IsButtonDown(Buttons.B))
+            else if (aGamePad.IsButtonDown(Buttons.B))
                 return Buttons.B;
-            else if (aGamePad1.IsButtonDown(Buttons.X))
+            else if (aGamePad.IsButtonDown(Buttons.X))
                 return Buttons.X;
-            else if (aGamePad1.IsButtonDown(Buttons.Y))
+            else if (aGamePad.IsButtonDown(Buttons.Y))
                 return Buttons.Y;
-            else if (aGamePad1.IsButtonDown(Buttons.Start))
+            else if (aGamePad.IsButtonDown(Buttons.Start))
                 return Buttons.Start;
             else
                 return Buttons.A;
@@ -386,17 +386,17 @@ namespace LinkPop {
 
         private Buttons lastPressed(PlayerIndex playerIndex)
         {
-            GamePadState aGamePad1 = GamePad.GetState(playerIndex);
+            GamePadState aGamePad = GamePad.GetState(playerIndex);
 
-            if (aGamePad1.IsButtonDown(Buttons.A))
+            if (aGamePad.IsButtonDown(Buttons.A))
                 return Buttons.A;
-            else if (aGamePad1.IsButtonDown(Buttons.B))
+            else if (aGamePad.IsButtonDown(Buttons.B))
                 return Buttons.B;
-            else if (aGamePad1.IsButtonDown(Buttons.X))
+            else if (aGamePad.IsButtonDown(Buttons.X))
                 return Buttons.X;
-            else if (aGamePad1.IsButtonDown(Buttons.Y))
+            else if (aGamePad.IsButtonDown(Buttons.Y))
                 return Buttons.Y;
-            else if (aGamePad1.IsButtonDown(Buttons.Start))
+            else if (aGamePad.IsButtonDown(Buttons.Start))
                 return Buttons.Start;
             else
                 return Buttons.A;
