@@ -236,7 +236,7 @@ namespace LinkPop
 
             // This is the lowest resolution (iPhone x2) in 16:9
             // Going lower than this could look bad
-            float w = (float)GraphicsDevice.Viewport.Width / (1280f);
+            float w = GraphicsDevice.Viewport.Width / 1280f;
 
             SpriteScale = Matrix.CreateScale(w, w, 1); //so that we have the aspect ratio maintained (may render piller/letter box)
         }
@@ -547,7 +547,7 @@ namespace LinkPop
                     Random r = new Random();                    
                     // The message box is asynchronous: quitGame runs later on its callback, and
                     // button 0 is "Quit".
-                    Guide.BeginShowMessageBox(general.controllerInUse, "Are you sure?", quitQuotes[r.Next(0, quitQuotes.Count)].ToString() + "\r\n\r\nAre you sure you want to quit?", new string[] { "Quit", "Back to Main Menu" }, 0, MessageBoxIcon.Alert,new AsyncCallback(quitGame),null);
+                    Guide.BeginShowMessageBox(general.controllerInUse, "Are you sure?", quitQuotes[r.Next(0, quitQuotes.Count)] + "\r\n\r\nAre you sure you want to quit?", new string[] { "Quit", "Back to Main Menu" }, 0, MessageBoxIcon.Alert,new AsyncCallback(quitGame),null);
                 }
                 else if (newMode == Mode.Two_Player)//two player mode thingy ma jiggy
                 {
@@ -625,21 +625,21 @@ namespace LinkPop
             {
                 // Level select returns -2 for back, -1 for no choice yet, and otherwise the chosen
                 // level index.
-                int newMode = levelSelect.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+                int chosenLevel = levelSelect.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
 
-                if (newMode == -2)//coming out of the level select
+                if (chosenLevel == -2)//coming out of the level select
                 {
                     mainMenu.setPrevButton(Buttons.B);
                     currentMode = Mode.Main_Menu;
                     changeMode();
 
                 }//start puzzle link
-                else if (newMode != -1)
+                else if (chosenLevel != -1)
                 {
-                    startWithLevel = newMode;
+                    startWithLevel = chosenLevel;
                     // Level 0 runs the tutorial first unless it has been played; the tutorial is
                     // told which level and mode to continue into.
-                    if (newMode > 0 || general.playedTutorial)
+                    if (chosenLevel > 0 || general.playedTutorial)
                     {
                         currentMode = levelSelect.getStartMode();
                         soundPlayer.muteCue(0);
@@ -660,18 +660,18 @@ namespace LinkPop
             }
             else if (currentMode == Mode.Instruction_Select)//wait for the mode to change
             {
-                int newMode = instructionSelect.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+                int chosenItem = instructionSelect.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
 
                 // Instruction select returns -2 for back, -1 for no choice, 0 to 4 for the
                 // tutorial of a mode and 5 for leaving to the menu.
-                if (newMode == -2 || newMode == 5)//coming out of the instruction select
+                if (chosenItem == -2 || chosenItem == 5)//coming out of the instruction select
                 {
                     mainMenu.setPrevButton(instructionSelect.lastButtonPressed);
                     currentMode = Mode.Main_Menu;
                     changeMode();
 
                 }//start a game
-                else if (newMode != -1)
+                else if (chosenItem != -1)
                 {
                     currentMode = Mode.Tutorial;
                     soundPlayer.muteCue(0);
@@ -682,24 +682,24 @@ namespace LinkPop
                     // startWithLevel here holds whatever the last level select left, 0 if none.
                     tutorial.startWithLevel(startWithLevel);
                     tutorial.cameFrom = Mode.Instruction_Select;
-                    if (newMode == 0)
+                    if (chosenItem == 0)
                     {
                         tutorial.setStartMode = Mode.Stage_Attack;
                         
                     }
-                    else if (newMode == 1)
+                    else if (chosenItem == 1)
                     {
                         tutorial.setStartMode = Mode.Line_Attack;
                     }
-                    else if (newMode == 2)
+                    else if (chosenItem == 2)
                     {
                         tutorial.setStartMode = Mode.Bomb_Attack;
                     }
-                    else if (newMode == 3)
+                    else if (chosenItem == 3)
                     {
                         tutorial.setStartMode = Mode.Dice_Attack;
                     }
-                    else if (newMode == 4)
+                    else if (chosenItem == 4)
                     {
                         tutorial.setStartMode = Mode.Endless;
                     }
