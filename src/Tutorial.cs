@@ -41,16 +41,16 @@ namespace LinkPop
         float tmButtonElapsed = 0;
         float tmButtonHeldElapsed = 0;
 
-        Keys tlastKeyPressed = new Keys();
-        Buttons tlastButtonPressed = new Buttons();
+        Keys tlastKeyPressed = Keys.None;
+        Buttons tlastButtonPressed = Buttons.None;
 
         float txDeadZone = 0.5f;
         float tyDeadZone = 0.5f;
 
         int nineCount = 0;
-        int twentyOneCount = 0;
+        int nineteenCount = 0;
         int twentySevenCount = 0;
-        int fourtyCount = 0;
+        int fortyOneCount = 0;
         int previousScore = 0;
         int bombLineCount = 0;
 
@@ -393,7 +393,7 @@ namespace LinkPop
                     if (linesServed >= clearLineAt + 1)
                     {
                         sBatch.Draw(clearLine, new Rectangle(xPos - 75, yPos - 78 + (45*(14 - (linesServed - clearLineAt))), 
-                            (int)clearLine.Width, (int)clearLine.Height), Color.White);
+                            clearLine.Width, clearLine.Height), Color.White);
                     }
                 }
             }
@@ -412,13 +412,13 @@ namespace LinkPop
 
             if (punkSmall.MeasureString(originalString).X <= widthOfLine)
             {
-                return originalString = originalString + "\r\n";
+                return originalString + "\r\n";
             }
 
 
             bool morethingsLeftToDo = true;
             string newLine = originalString;
-            int nextString = 0;
+            int nextStart = 0;
             do
             {
                 if (punkSmall.MeasureString(newLine).X <= widthOfLine)
@@ -442,10 +442,10 @@ namespace LinkPop
 
                         lines.Clear();
                     }
-                    // nextString moves by the untrimmed prefix length, so the space it was cut at
+                    // nextStart moves by the untrimmed prefix length, so the space it was cut at
                     // starts the next piece. Trim removes that space again.
-                    nextString += newLine.Length;
-                    newLine = originalString.Substring(nextString);
+                    nextStart += newLine.Length;
+                    newLine = originalString.Substring(nextStart);
                 }
                 else
                 {
@@ -495,10 +495,10 @@ namespace LinkPop
         /// </summary>
         internal override void updateKeyboard(GameTime elapsed)
         {
-            bool anyKey = false;
+            bool isInteractiveStep = false;
             if (interactions[currentTexts] == true)
             {
-                anyKey = true;
+                isInteractiveStep = true;
             }
 
             KeyboardState kState = Keyboard.GetState();
@@ -513,7 +513,7 @@ namespace LinkPop
             if ((kState.IsKeyUp(tlastKeyPressed) && gState.IsButtonUp(tlastButtonPressed)) ||
                 tmButtonHeldElapsed > buttonCooldown)
             {
-                tlastKeyPressed = new Keys();
+                tlastKeyPressed = Keys.None;
                 // The last-pressed record is cleared to a button that is not otherwise used, so no
                 // real button matches it.
                 tlastButtonPressed = Buttons.BigButton;
@@ -533,7 +533,7 @@ namespace LinkPop
             float elapsedFireMin = 0.0001f;
             // Non-interactive steps accept at most one advance per second, which stops a held Y
             // from skipping through text.
-            if (anyKey == false)
+            if (isInteractiveStep == false)
             {
                 elapsedFireMin = 1; ;
             }
@@ -597,7 +597,7 @@ namespace LinkPop
                 }
 
 
-                if (anyKey == false)
+                if (isInteractiveStep == false)
                 {
                     // Keyboard A or pad Y advances. The check against the last-pressed key stops a
                     // held button from repeating.
@@ -739,7 +739,7 @@ namespace LinkPop
                         }
                     }
                 }
-                else if (anyKey == true)
+                else if (isInteractiveStep == true)
                 {
                     bool updateGame = true;
                     //do specific stuff
@@ -820,9 +820,9 @@ namespace LinkPop
                         // way a colour left over from the last step doesn't count.
                         if (PressedB(kState, gState) == true)
                         {
-                            twentyOneCount++;
+                            nineteenCount++;
                         }
-                        else if (twentyOneCount > 0)
+                        else if (nineteenCount > 0)
                         {
                             if (getCurrentConnectorColour() != null)
                             {
@@ -915,12 +915,12 @@ namespace LinkPop
 
                         if (PressedX(kState, gState) == true)
                         {
-                            fourtyCount++;
+                            fortyOneCount++;
                             addnewLines();
 
                         }
 
-                        if (fourtyCount > 8)
+                        if (fortyOneCount > 8)
                         {
                             currentTexts += 1;
                         }
