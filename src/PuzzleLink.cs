@@ -450,8 +450,8 @@ for whom it can feel trust and reverence.""
                 return Game1.Mode.Purchase;
             }
 
-            float tElaped = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            rumble.Update(ref tElaped);
+            float seconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            rumble.Update(ref seconds);
 
             // The READY/GO countdown runs for 2 seconds, and only after the quote screen is
             // dismissed.
@@ -608,37 +608,37 @@ for whom it can feel trust and reverence.""
                 if (blendedAnimation.FinishedAnimation) // if the animation hasnt changed the animation repeats
                 {
                     avatarIdle = true;
-                    int i = generator.Next();
+                    int stimulus = generator.Next();
                     // Picks one of the eight stand animations.
-                    if (i % 8 == 0)
+                    if (stimulus % 8 == 0)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand0));
                     }
-                    if (i % 8 == 1)
+                    if (stimulus % 8 == 1)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand1));
                     }
-                    if (i % 8 == 2)
+                    if (stimulus % 8 == 2)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand2));
                     }
-                    if (i % 8 == 3)
+                    if (stimulus % 8 == 3)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand3));
                     }
-                    if (i % 8 == 4)
+                    if (stimulus % 8 == 4)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand4));
                     }
-                    if (i % 8 == 5)
+                    if (stimulus % 8 == 5)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand5));
                     }
-                    if (i % 8 == 6)
+                    if (stimulus % 8 == 6)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand6));
                     }
-                    if (i % 8 == 7)
+                    if (stimulus % 8 == 7)
                     {
                         blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Stand7));
                     }
@@ -736,16 +736,16 @@ for whom it can feel trust and reverence.""
 
             for (int j = 9; j >= 0; j--)
             {
-                bool foundX = false;
+                bool rowHasBlock = false;
                 for (int i = 0; i < 9; i++)
                 {
                     if (grid[i, j] != null)
                     {
-                        foundX = true;
+                        rowHasBlock = true;
                         break;
                     }
                 }
-                if (foundX)
+                if (rowHasBlock)
                 {
                     rowToRemove = j;
                     break;
@@ -764,7 +764,6 @@ for whom it can feel trust and reverence.""
                     blendedAnimation.Play(new AvatarAnimation(AvatarAnimationPreset.Celebrate));
                     levelCelebrate = true;
                 }
-                int random = generator.Next(1, 4);
 
                 for (int i = 0; i < 9; i++)
                 {
@@ -1169,7 +1168,7 @@ for whom it can feel trust and reverence.""
             //oldPaper
             if (general.isCommunist)
             {
-                sBatch.Draw(oldPaper, new Vector2(0, 0), new Color(Color.White, (byte)bgOpacity));
+                sBatch.Draw(oldPaper, new Vector2(0, 0), new Color(Color.White, bgOpacity));
             }
 
             int titleFontGrow = (200 - bgOpacity * 2) * 8;
@@ -1581,7 +1580,7 @@ for whom it can feel trust and reverence.""
                 findConnectedBlocksFrom(siblings[i], connectedGrids[i], false, thisGrid, thisConnectorColour);
             }
 
-            bool totalDup = false;
+            bool linkMade = false;
             int totalSumOfCons = 0;
             // With a single seed, the four sides of the new connector are searched as four
             // separate groups. The duplicate count below can then tell a one-sided link from a
@@ -1599,7 +1598,7 @@ for whom it can feel trust and reverence.""
                     && !connectedGrids[0].Contains(thisGrid[connectorAddedAt.X, connectorAddedAt.Y - 1]))
                 {
                     Color cur = thisGrid[connectorAddedAt.X, connectorAddedAt.Y - 1].colour;
-                    if (thisConnectorColour == (Color)cur)
+                    if (thisConnectorColour == cur)
                     {
                         connectedGrids[0].Add(thisGrid[connectorAddedAt.X, connectorAddedAt.Y - 1]);
                         if (thisConnectorColour != Color.Ivory)
@@ -1615,7 +1614,7 @@ for whom it can feel trust and reverence.""
                     && !connectedGrids[1].Contains(thisGrid[connectorAddedAt.X, connectorAddedAt.Y + 1]))
                 {
                     Color cur = thisGrid[connectorAddedAt.X, connectorAddedAt.Y + 1].colour;
-                    if (thisConnectorColour == (Color)cur)
+                    if (thisConnectorColour == cur)
                     {
                         connectedGrids[1].Add(thisGrid[connectorAddedAt.X, connectorAddedAt.Y + 1]);
                         if (thisConnectorColour != Color.Ivory)
@@ -1629,7 +1628,7 @@ for whom it can feel trust and reverence.""
                     && !connectedGrids[2].Contains(thisGrid[connectorAddedAt.X - 1, connectorAddedAt.Y]))
                 {
                     Color cur = thisGrid[connectorAddedAt.X - 1, connectorAddedAt.Y].colour;
-                    if (thisConnectorColour == (Color)cur)
+                    if (thisConnectorColour == cur)
                     {
                         connectedGrids[2].Add(thisGrid[connectorAddedAt.X - 1, connectorAddedAt.Y]);
                         if (thisConnectorColour != Color.Ivory)
@@ -1643,7 +1642,7 @@ for whom it can feel trust and reverence.""
                     && !connectedGrids[3].Contains(thisGrid[connectorAddedAt.X + 1, connectorAddedAt.Y]))
                 {
                     Color cur = thisGrid[connectorAddedAt.X + 1, connectorAddedAt.Y].colour;
-                    if (thisConnectorColour == (Color)cur)
+                    if (thisConnectorColour == cur)
                     {
                         connectedGrids[3].Add(thisGrid[connectorAddedAt.X + 1, connectorAddedAt.Y]);
                         if (thisConnectorColour != Color.Ivory)
@@ -1720,19 +1719,19 @@ for whom it can feel trust and reverence.""
             }
             if (numberTotalCon < totalSumOfCons)
             {
-                totalDup = true;
+                linkMade = true;
             }
 
             // A single group never clears anything, because a link needs two.
             if (totalSumOfCons <= 1)
             {
-                totalDup = false;
+                linkMade = false;
             }
 
             // In modes that set chainLinksAsNormal to false, firing never clears blocks directly.
             if (!chainLinksAsNormal)
             {
-                totalDup = false;
+                linkMade = false;
             }
 
             //not fired in chain means only deletes if a line is created
@@ -1750,10 +1749,10 @@ for whom it can feel trust and reverence.""
             // Exactly one non-null block across all groups is not a link.
             if (totalLinksCreated == 1)
             {
-                totalDup = false;
+                linkMade = false;
             }
 
-            if (totalDup)
+            if (linkMade)
             {
                 // Stays true only if every cleared block is White. Linking only White blocks
                 // completes the level.
@@ -1792,7 +1791,7 @@ for whom it can feel trust and reverence.""
                                 {
                                     // Reference comparison finds the grid cell that holds this
                                     // block, which gives the coordinates for effects.
-                                    if ((Object)thisGrid[i, j] == (Object)pb)
+                                    if (thisGrid[i, j] == pb)
                                     {
                                         totalExplodes = totalExplodes + 1;
 
@@ -2190,7 +2189,7 @@ for whom it can feel trust and reverence.""
                         {
                             // Ivory dice blocks are never cleared by a chain. They only clear
                             // through a fired link.
-                            if ((Object)thisGrid[i, j] == (Object)pb && pb.colour != Color.Ivory)
+                            if (thisGrid[i, j] == pb && pb.colour != Color.Ivory)
                             {
                                 if (!thisGrid[i, j].isConcrete)
                                 {
@@ -2322,7 +2321,7 @@ for whom it can feel trust and reverence.""
                 && !connected.Contains(thisGrid[addedAt.X, addedAt.Y - 1]))
             {
                 Color cur = thisGrid[addedAt.X, addedAt.Y - 1].colour;
-                if (thisConnectorColour == (Color)cur || thisGrid[addedAt.X, addedAt.Y - 1].isConcrete)
+                if (thisConnectorColour == cur || thisGrid[addedAt.X, addedAt.Y - 1].isConcrete)
                 {
                     connected.Add(thisGrid[addedAt.X, addedAt.Y - 1]);
                     if (thisConnectorColour != Color.Ivory)
@@ -2341,7 +2340,7 @@ for whom it can feel trust and reverence.""
                 && !connected.Contains(thisGrid[addedAt.X, addedAt.Y + 1]))
             {
                 Color cur = thisGrid[addedAt.X, addedAt.Y + 1].colour;
-                if (thisConnectorColour == (Color)cur || thisGrid[addedAt.X, addedAt.Y + 1].isConcrete)
+                if (thisConnectorColour == cur || thisGrid[addedAt.X, addedAt.Y + 1].isConcrete)
                 {
                     connected.Add(thisGrid[addedAt.X, addedAt.Y + 1]);
                     if (thisConnectorColour != Color.Ivory)
@@ -2360,7 +2359,7 @@ for whom it can feel trust and reverence.""
                 && !connected.Contains(thisGrid[addedAt.X - 1, addedAt.Y]))
             {
                 Color cur = thisGrid[addedAt.X - 1, addedAt.Y].colour;
-                if (thisConnectorColour == (Color)cur || thisGrid[addedAt.X - 1, addedAt.Y].isConcrete)
+                if (thisConnectorColour == cur || thisGrid[addedAt.X - 1, addedAt.Y].isConcrete)
                 {
                     connected.Add(thisGrid[addedAt.X - 1, addedAt.Y]);
                     if (thisConnectorColour != Color.Ivory)
@@ -2379,7 +2378,7 @@ for whom it can feel trust and reverence.""
                 && !connected.Contains(thisGrid[addedAt.X + 1, addedAt.Y]))
             {
                 Color cur = thisGrid[addedAt.X + 1, addedAt.Y].colour;
-                if (thisConnectorColour == (Color)cur || thisGrid[addedAt.X + 1, addedAt.Y].isConcrete)
+                if (thisConnectorColour == cur || thisGrid[addedAt.X + 1, addedAt.Y].isConcrete)
                 {
                     connected.Add(thisGrid[addedAt.X + 1, addedAt.Y]);
                     if (thisConnectorColour != Color.Ivory)
@@ -2514,7 +2513,7 @@ for whom it can feel trust and reverence.""
                 }
             }
 
-            int lines = 0;
+            int sameColourRun = 0;
             Color prevColour = Color.Red;
             // One chosen column lies in 0 to 3 and the other in 5 to 8, so the two special blocks
             // never share a column.
@@ -2554,19 +2553,19 @@ for whom it can feel trust and reverence.""
                     }
                 }
 
-                // lines counts repeats of the previous colour. On the fourth same colour in a row
-                // it rerolls, which keeps runs at no more than three. This needs at least two
+                // sameColourRun counts repeats of the previous colour. On the fourth same colour in a
+                // row it rerolls, which keeps runs at no more than three. This needs at least two
                 // colours or the reroll would never end.
                 if (newCol == prevColour)
                 {
-                    lines = lines + 1;
+                    sameColourRun = sameColourRun + 1;
                 }
                 else
                 {
-                    lines = 0;
+                    sameColourRun = 0;
                 }
                 prevColour = newCol;
-                if (lines >= 3 && colours.Count > 1)
+                if (sameColourRun >= 3 && colours.Count > 1)
                 {
                     while (prevColour == newCol)
                     {
